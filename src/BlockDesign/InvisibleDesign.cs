@@ -1,0 +1,31 @@
+using Kowaris_ex.DxUtility;
+
+namespace Kowaris_ex.Game.BlockDesign
+{
+    internal class InvisibleDesign : BlockDesignTemplate
+    {
+        public override string TemplateName => "Invisible";
+        public override string DisplayName => "Invisible";
+
+        public override BlockDesignData ColorBlock1 { get; protected set; } = new(DxColor.DefaultRedBlock, "Standard");
+        public override BlockDesignData ColorBlock2 { get; protected set; } = new(DxColor.DefaultPurpleBlock, "Standard");
+        public override BlockDesignData ColorBlock3 { get; protected set; } = new(DxColor.DefaultBlueBlock, "Standard");
+        public override BlockDesignData ColorBlock4 { get; protected set; } = new(DxColor.DefaultGreenBlock, "Standard");
+        public override BlockDesignData ColorBlock5 { get; protected set; } = new(DxColor.DefaultYellowBlock, "Standard");
+        public override BlockDesignData ColorBlock6 { get; protected set; } = new(DxColor.DefaultBlackBlock, "Standard");
+        public override BlockDesignData ColorBlock7 { get; protected set; } = new(DxColor.DefaultWhiteBlock, "Standard");
+        public override BlockDesignData MetalBlock { get; protected set; } = new(DxColor.DefaultMetalBlock, "Standard");
+
+        public InvisibleDesign()
+        {
+            ColorBlock1.BlockColor.A = 0;
+            ColorBlock2.BlockColor.A = 0;
+            ColorBlock3.BlockColor.A = 0;
+            ColorBlock4.BlockColor.A = 0;
+            ColorBlock5.BlockColor.A = 0;
+            ColorBlock6.BlockColor.A = 0;
+            ColorBlock7.BlockColor.A = 0;
+            MetalBlock.BlockColor.A = 0;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Kowaris_ex.Game
+{
+    internal enum BlockLayer
+    {
+        None,
+        Fixed, 
+        Floating 
+    }
+}
