@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Kowaris_ex.PlayData.ReplayData;
+using Kowaris_ex.PlayData.ReplayData;
 
 namespace Kowaris_ex.Game.MatchGame
 {

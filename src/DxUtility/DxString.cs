@@ -98,6 +98,7 @@ namespace Kowaris_ex.DxUtility
         }
 
         public DxString(string drawingString) : this(drawingString, DxStringSize.Large) { }
+        public DxString() : this(DxStringSize.Large) { }
         public DxString(DxStringSize size) : this("", size) { }
         public DxString(string drawingString, DxStringSize size)
         {

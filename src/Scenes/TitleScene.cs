@@ -462,7 +462,7 @@ namespace Kowaris_ex.Secenes {
 					NextScene = new TitleScene();
 				else
 					// デモ画面を出す
-					NextScene = new ReplayScene(TitleDemoData, true);
+					NextScene = new ReplayScene(TitleDemoData, true, null);
 			}
 		}
 

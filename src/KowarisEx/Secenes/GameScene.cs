@@ -10,7 +10,6 @@ using Kowaris_ex.Secenes.MenuScenes.Game;
 using Kowaris_ex.PlayData;
 using Kowaris_ex.PlayData.Missions;
 using Kowaris_ex.PlayData.Ranking;
-using Kowaris_ex.PlayData.Record;
 using Kowaris_ex.PlayData.ReplayData;
 using Kowaris_ex.Properties;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using Kowaris_ex.DxUtility;
-using Kowaris_ex.DxUtility.Extensions;
 using static Kowaris_ex.DxUtility.DxResources;
 
 namespace Kowaris_ex.Game

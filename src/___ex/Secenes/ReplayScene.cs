@@ -157,7 +157,7 @@ namespace Kowaris_ex.Secenes
                     LineLimit = Convert.ToInt32(details.Option);
                     GameModeText.DrawingString = $"Line\nMarathon\n{LineLimit} Lines";
                     GameModePanel.RectangleColor = DxColor.DefaultBlueBlock;
-                    Game.GameFrame.Gauge.SetGaugeType(isHitsVisible: false, isDefend: false, time: 0);
+                    Game.GameFrame.Gauge.SetGaugeType(false, false, 0);
                     break;
                 case GameMode.Endless:
                     SubMode = (GameMode)Convert.ToInt32(details.Option);
@@ -173,7 +173,7 @@ namespace Kowaris_ex.Secenes
                     if (SubMode == GameMode.LineMarathon)
                     {
                         Game.GameFrame.Gauge.SetGaugeType
-                            (isHitsVisible: true, isDefend: false, DefaultEndlessMinoLimit);
+                            (true, false, DefaultEndlessMinoLimit);
                     }
 
                     break;
@@ -406,7 +406,7 @@ namespace Kowaris_ex.Secenes
                         BackImage.Draw();
                     }
 
-                    Game.DrawBlocks(isShowGameSet: true);
+                    Game.DrawBlocks(true);
 
                     Game.DrawNextMinos();
 
@@ -457,7 +457,7 @@ namespace Kowaris_ex.Secenes
                 BackImage.Draw();
             }
 
-            Game.DrawBlocks(isShowGameSet: true);
+            Game.DrawBlocks(true);
 
             // スタートテキスト
             if (IsShowGoText)

@@ -1,4 +1,3 @@
-using DxLibDotNet;
 using Kowaris_ex.DxUtility;
 using Kowaris_ex.Game;
 using Kowaris_ex.Game.MatchGame;

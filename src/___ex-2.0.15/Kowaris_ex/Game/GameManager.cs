@@ -571,11 +571,11 @@ namespace Kowaris_ex.Game
             {
                 HasGhostUpdate = true;
                 ControlMino.DrappingStart = ControlMino.Location.Y;
-                AddReplayCode(canShift ? ControlCode.HardDropWithDamage : ControlCode.StrictHardDropWithDamage);
+                AddReplayCode(canShift ? ControlCode.HardDrop : ControlCode.QuickHardDrop);
             }
             else
             {
-                AddReplayCode(canShift ? ControlCode.HardDrop : ControlCode.StrictHardDrop);
+                AddReplayCode(canShift ? ControlCode.ZeroHardDrop : ControlCode.ZeroQuickHardDrop);
             }
         }
 
@@ -627,7 +627,7 @@ namespace Kowaris_ex.Game
                 }
 
                 HasGhostUpdate = true;
-                AddReplayCode(isRight ? ControlCode.RightShift : ControlCode.LeftShift);
+                AddReplayCode(isRight ? ControlCode.Right : ControlCode.Left);
                 if (IsControlable)
                     MinoMoveSound.Play();
 
@@ -673,7 +673,7 @@ namespace Kowaris_ex.Game
             {
                 HasGhostUpdate = true;
                 NowGameData.RotateCount++;
-                AddReplayCode(ControlCode.LeftRotate);
+                AddReplayCode(isRight ? ControlCode.RightRotate : ControlCode.LeftRotate);
                 if (IsControlable)
                     MinoMoveSound.Play();
             }

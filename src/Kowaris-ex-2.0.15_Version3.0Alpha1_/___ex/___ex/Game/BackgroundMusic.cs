@@ -216,6 +216,7 @@ namespace Kowaris_ex.Game
             {
                 SelectedIndex = 0;
             }
+            SetBgmSetting();
         }
 
         public void Play(bool isResetStart)

@@ -187,10 +187,6 @@ namespace Kowaris_ex.Secenes
             {
                 LeftGame.Team = ownData.Team;
             }
-            if (IsRoomMatch)
-            {
-                LeftGame.SetHandicapSetting(ownData.Handicap);
-            }
             LeftPlayerNameRect.Location = new Point(LeftGame.GameFrame.Location.X, Program.WindowSize.Height - 23);
             LeftPlayerNameRect.Size = new Size(LeftGame.GameFrame.Size.Width, 23);
             LeftPlayerNameRect.RectangleColor = (IsTeamMatch) ? ownData.Team.GetTeamDxColor() : DxColor.Black;
@@ -214,7 +210,7 @@ namespace Kowaris_ex.Secenes
                     LeftGame.AutoRevival = true;
                     LeftGame.NeedsRevivalFrame = NeedsRevivalFrame;
                     LeftGame.GameFrame.Gauge.SetGaugeType(true, true, 8);
-                    LeftGame.GameFrame.Gauge2.SetGaugeType(false, true);
+                    LeftGame.GameFrame.Gauge2.SetGaugeType(false, true, 0);
                     LeftGame.GameFrame.IsShowGauge2 = true;
                     LeftGame.GameFrame.LineCountVisible = true;
                     LeftGame.JammingMng.MaxExtendCount = 3;
@@ -264,6 +260,10 @@ namespace Kowaris_ex.Secenes
             }
             LeftGame.ExSkill.Enabled = ExSkill;
             LeftGame.SetTrainingSetting(setting);
+            if (IsRoomMatch)
+            {
+                LeftGame.SetHandicapSetting(ownData.Handicap);
+            }
 
             IsSingleMember = initData.Length == 1;
             var rightPoolOrigin = (IsSingleMember) ? SingleRightBlockPoolOrigin : RightBlockPoolOrigin;
@@ -272,7 +272,7 @@ namespace Kowaris_ex.Secenes
             RightPlayerNames = new DxString[initData.Length];
             RightSpaceHandle = IsSingleMember ? new[] { DX.DX_SCREEN_BACK } : new int[initData.Length];
             RightLoseSound.Volume = (int)(RightLoseSound.Volume * 0.7f);
-            RightGameStartSound.Volume = (int)(RightLoseSound.Volume * 0.7f);
+            RightGameStartSound.Volume = (int)(RightGameStartSound.Volume * 0.7f);
 
             // 右側処理
             var tempRightGames = new System.Collections.Generic.List<GameManager>();
@@ -304,7 +304,7 @@ namespace Kowaris_ex.Secenes
                         rightGame.AutoRevival = true;
                         rightGame.NeedsRevivalFrame = NeedsRevivalFrame;
                         rightGame.GameFrame.Gauge.SetGaugeType(true, true, 8);
-                        rightGame.GameFrame.Gauge2.SetGaugeType(false, true);
+                        rightGame.GameFrame.Gauge2.SetGaugeType(false, true, 0);
                         rightGame.GameFrame.IsShowGauge2 = true;
                         rightGame.GameFrame.LineCountVisible = true;
                         rightGame.JammingMng.MaxExtendCount = 3;
@@ -464,7 +464,7 @@ namespace Kowaris_ex.Secenes
         private void ResetGame()
         {
             LeftGame.ResetData();
-            MatchTrans.SendInitData();
+            MatchTrans.SendInitData(false);
             MatchTrans.ResetRematchIds();
 
             // 対戦データの設定
@@ -879,7 +879,7 @@ namespace Kowaris_ex.Secenes
             {
                 if (KeyManager.HardDrop.IsKeepPressSlow)
                 {
-                    LeftGame.HardDropGravity(true);
+                    LeftGame.HardDropGravity(true, true);
                 }
                 else
                 {
@@ -891,7 +891,7 @@ namespace Kowaris_ex.Secenes
             {
                 if (KeyManager.ZeroHardDrop.IsKeepPressSlow)
                 {
-                    LeftGame.HardDropGravity(false);
+                    LeftGame.HardDropGravity(false, true);
                 }
                 else
                 {
@@ -1172,7 +1172,7 @@ namespace Kowaris_ex.Secenes
 
             // 勝敗を判定
             bool isWin;
-            if (IsTeamMatch)
+            if (Rule == MatchRule.LineRace) isWin = IsLeftWin; else if (IsTeamMatch)
             {
                 isWin = !LeftGame.IsGameover;
                 if (!isWin)

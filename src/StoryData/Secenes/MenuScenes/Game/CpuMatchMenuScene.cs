@@ -6,7 +6,6 @@ using Kowaris_ex.DxUtility;
 using Kowaris_ex.Game.MatchGame;
 using Kowaris_ex.KeyInput;
 using Kowaris_ex.Prameters;
-using Kowaris_ex.Secenes.GameScenes;
 
 namespace Kowaris_ex.Secenes.MenuScenes.Game
 {

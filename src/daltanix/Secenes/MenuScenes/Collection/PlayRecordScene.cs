@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using Kowaris_ex.DxUtility;
 using Kowaris_ex.KeyInput;
-using Kowaris_ex.PlayData.Record;
+using static Kowaris_ex.PlayData.Record;
 
 namespace Kowaris_ex.Secenes.MenuScenes.Collection
 {

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 
-using Kowaris_ex.Audio;
 using Kowaris_ex.DxUtility;
-using Kowaris_ex.Extentions;
 using Kowaris_ex.KeyInput;
 using Kowaris_ex.PlayData;
 using Kowaris_ex.Secenes.MenuScenes;

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Kowaris_ex.Audio;
 using Kowaris_ex.DxUtility;
-using Kowaris_ex.Extentions;
 using Kowaris_ex.Game;
 using Kowaris_ex.KeyInput;
 using Kowaris_ex.Prameters;
@@ -146,7 +144,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 						{
 							case 0:
 								item.DrawingString = BgmSelection.Index < 2 ? "BGM選択" : $"BGM選択（{KeyManager.OK}で再生）";
-								valueText.DrawingString = bgmSelection[value];
+								valueText.DrawingString = BgmSelection.ValueToString;
 								valueText.DrawingArea = itemArea;
 								break;
 							case 2:

@@ -2,7 +2,6 @@ using System.IO;
 using System.Windows.Forms;
 using Kowaris_ex.DxUtility;
 using Kowaris_ex.KeyInput;
-using Kowaris_ex.Secenes.GameScenes;
 using Kowaris_ex.Secenes.MenuScenes.Game;
 
 namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent

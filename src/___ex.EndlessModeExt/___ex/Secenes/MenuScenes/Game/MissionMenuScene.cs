@@ -10,7 +10,6 @@ using Kowaris_ex.Properties;
 using Kowaris_ex.Prameters;
 using Kowaris_ex.Secenes.MenuScenes.Help;
 using Kowaris_ex.Secenes.MenuScenes.Help.HelpContent;
-using Kowaris_ex.Secenes.MenuScenes.Setting;
 using System.Windows.Forms;
 
 namespace Kowaris_ex.Secenes.MenuScenes.Game
