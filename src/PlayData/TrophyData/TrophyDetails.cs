@@ -46,7 +46,7 @@ namespace Kowaris_ex.PlayData.TrophyData
         /// </summary>
         public TrophyDetails(string name, string category, string valueFormat, string conditionFormat, TimeSpan[] thresholds, bool higherIsBetter = true)
             : this(name, category, valueFormat, higherIsBetter, thresholds.Select(t => (long)t.TotalMilliseconds).ToArray(),
-                  thresholds.Select(t => string.Format(conditionFormat, string.Format(valueFormat, (long)t.TotalHours, t.Minutes, t.Seconds, t.Milliseconds))).ToArray())
+                  thresholds.Select(t => string.Format(conditionFormat, t)).ToArray())
         {
         }
 

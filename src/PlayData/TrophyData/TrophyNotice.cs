@@ -6,7 +6,7 @@ using Kowaris_ex.DxUtility;
 namespace Kowaris_ex.PlayData.TrophyData
 {
     /// <summary>
-    /// 新しく達成したトロフィーを画面上部に順に通知するクラス
+    /// 新しく達成したトロフィーを画面右上に順に通知するクラス
     /// </summary>
     internal class TrophyNotice
     {
@@ -15,7 +15,7 @@ namespace Kowaris_ex.PlayData.TrophyData
 
         private readonly Queue<TrophyDetails> Details = new Queue<TrophyDetails>();
         private readonly DxString CaptionText = new DxString("トロフィー獲得", DxStringSize.Small);
-        private readonly DxString NameText = new DxString(DxStringSize.Default);
+        private readonly DxString NameText = new DxString(DxStringSize.Small);
         private DxImage PanelImage;
         private DxImage TrophyImage;
         private int FrameCount;
@@ -48,11 +48,12 @@ namespace Kowaris_ex.PlayData.TrophyData
             {
                 var trophy = Details.Peek();
                 PanelImage = trophy.ItemImage.Clone();
+                PanelImage.Location = new Point(Program.WindowSize.Width - PanelImage.Width, 0);
                 TrophyImage = trophy.TrophyImage.Clone();
-                TrophyImage.Location = new Point(10, (PanelImage.Height - TrophyImage.Height) / 2);
-                CaptionText.Location = new Point(TrophyImage.X + TrophyImage.Width + 10, 6);
+                TrophyImage.Location = new Point(PanelImage.X, (PanelImage.Height - TrophyImage.Height) / 2);
+                CaptionText.Location = new Point(TrophyImage.X + TrophyImage.Width + 4, 4);
                 NameText.DrawingString = trophy.Name;
-                NameText.Location = new Point(CaptionText.X, CaptionText.Y + CaptionText.Height + 4);
+                NameText.Location = new Point(CaptionText.X, CaptionText.Y + CaptionText.Height + 2);
             }
 
             PanelImage.Draw();

@@ -26,7 +26,7 @@ namespace Kowaris_ex.Secenes.MenuScenes
         private readonly DxString MenuTitleText = new DxString("オンラインランキング", DxStringSize.Default);
         private readonly DxRectangle BackFilterRect = new DxRectangle();
 
-        private Game.GameMode Mode;
+        private GameMode Mode;
         private object Option;
         private RankingData[] Ranking;
         private readonly string[] ModeItemTexts = new string[]{
@@ -721,39 +721,39 @@ namespace Kowaris_ex.Secenes.MenuScenes
             switch (ModeSelectedIndex)
             {
                 case 0:
-                    Mode = Game.GameMode.ScoreAttack;
+                    Mode = GameMode.ScoreAttack;
                     Option = 1;
                     break;
                 case 1:
-                    Mode = Game.GameMode.ScoreAttack;
+                    Mode = GameMode.ScoreAttack;
                     Option = 3;
                     break;
                 case 2:
-                    Mode = Game.GameMode.ScoreAttack;
+                    Mode = GameMode.ScoreAttack;
                     Option = 10;
                     break;
                 case 3:
-                    Mode = Game.GameMode.LineMarathon;
+                    Mode = GameMode.LineMarathon;
                     Option = DataCount;
                     break;
                 case 4:
-                    Mode = Game.GameMode.LineMarathon;
+                    Mode = GameMode.LineMarathon;
                     Option = 300;
                     break;
                 case 5:
-                    Mode = Game.GameMode.LineMarathon;
+                    Mode = GameMode.LineMarathon;
                     Option = 1000;
                     break;
                 case 6:
-                    Mode = Game.GameMode.Endless;
-                    Option = Game.GameMode.ScoreAttack;
+                    Mode = GameMode.Endless;
+                    Option = GameMode.ScoreAttack;
                     break;
                 case 7:
-                    Mode = Game.GameMode.Endless;
-                    Option = Game.GameMode.LineMarathon;
+                    Mode = GameMode.Endless;
+                    Option = GameMode.LineMarathon;
                     break;
                 default:
-                    Mode = Game.GameMode.ComboSurvival;
+                    Mode = GameMode.ComboSurvival;
                     break;
             }
             Ranking = OnlineRanking.GetData(Mode, Option);

@@ -53,7 +53,6 @@ namespace Kowaris_ex.VersionUpdate
             }
         }
 
-        static readonly DX.IPDATA ServerIpData = new DX.IPDATA() { d1 = 203, d2 = 0, d3 = 113, d4 = 10 };
         const int ServerPortNumber = 57350;
 
         static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
@@ -118,13 +117,7 @@ namespace Kowaris_ex.VersionUpdate
         /// <returns>成功したら値を返す。失敗したらnull。</returns>
         static MatchConnector Login()
         {
-            var socketHandle = DX.ConnectNetWork(ServerIpData, ServerPortNumber);
-            if (socketHandle == -1)
-            {
-                return null;
-            }
-
-            return new MatchConnector(socketHandle);
+            return MatchConnector.Connect(ServerPortNumber);
         }
 
         public static void Logout(MatchConnector connector)

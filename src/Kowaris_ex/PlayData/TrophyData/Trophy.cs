@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Diagnostics.Tracing;
 using System.Linq;
-using DxLibDotNet;
 using Kowaris_ex.PlayData.Missions;
 
 namespace Kowaris_ex.PlayData.TrophyData

@@ -1,0 +1,128 @@
+// 壊リスex のサーバーの代役（スタンドイン）の一部: フリーマッチ（NETWORK.md §4, §6）。
+// 受信: "Login 名前" → "LoginOk"、"Search"（探している別のプレイヤーがいれば二人に "Matched 相手の名前"）、"Cancel"。
+// 組み合わせた後は一行ずつそのまま相手だけに中継し、一方の接続が切れたらもう一方に "Remove 0" を送る。
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace KowarisServer
+{
+    public sealed class FreeMatchService
+    {
+        private sealed class Player
+        {
+            public TcpClient Client;
+            public StreamWriter Writer;
+            public string Name;
+            public bool IsSearching;
+            public Player Pair;
+        }
+
+        private readonly List<Player> Players = new List<Player>();
+        private TcpListener Listener;
+
+        public void Start(int port)
+        {
+            Listener = new TcpListener(IPAddress.Loopback, port);
+            Listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var player = new Player { Client = Listener.AcceptTcpClient() };
+                        new Thread(() => Serve(player)) { IsBackground = true }.Start();
+                    }
+                }
+                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+                {
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            Listener.Stop();
+            lock (Players)
+            {
+                Players.ForEach(player => player.Client.Close());
+            }
+        }
+
+        private void Serve(Player player)
+        {
+            var reader = new StreamReader(player.Client.GetStream(), new UTF8Encoding(false));
+            player.Writer = new StreamWriter(player.Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+            lock (Players)
+            {
+                Players.Add(player);
+            }
+            try
+            {
+                for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                {
+                    lock (Players)
+                    {
+                        Receive(player, line);
+                    }
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+            }
+            lock (Players)
+            {
+                Players.Remove(player);
+                if (player.Pair != null) Send(player.Pair, "Remove 0");
+            }
+            player.Client.Close();
+        }
+
+        private void Receive(Player player, string line)
+        {
+            if (player.Pair != null)
+            {
+                Send(player.Pair, line);
+                return;
+            }
+
+            string[] words = line.Split(new[] { ' ' }, 2);
+            switch (words[0])
+            {
+                case "Login":
+                    player.Name = words[1];
+                    Send(player, "LoginOk");
+                    break;
+                case "Search":
+                    var pair = Players.Find(other => other.IsSearching && other != player);
+                    player.IsSearching = pair == null;
+                    if (pair == null) break;
+                    pair.IsSearching = false;
+                    pair.Pair = player;
+                    player.Pair = pair;
+                    Send(pair, "Matched " + player.Name);
+                    Send(player, "Matched " + pair.Name);
+                    break;
+                case "Cancel":
+                    player.IsSearching = false;
+                    break;
+            }
+        }
+
+        private static void Send(Player player, string line)
+        {
+            try
+            {
+                player.Writer.WriteLine(line);
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+            }
+        }
+    }
+}

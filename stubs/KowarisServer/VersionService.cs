@@ -1,0 +1,67 @@
+// 壊リスex のサーバーの代役（スタンドイン）の一部: バージョン確認。
+// プラットフォームの番号の一行を受け取り、PlatformVersionInfo の JSON 一行 {"P":番号,"V":バージョン,"I":"","U":""} を返す。
+using Newtonsoft.Json;
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace KowarisServer
+{
+    public sealed class VersionService
+    {
+        private readonly string Version;
+        private TcpListener Listener;
+
+        public VersionService(string version)
+        {
+            Version = version;
+        }
+
+        public void Start(int port)
+        {
+            Listener = new TcpListener(IPAddress.Loopback, port);
+            Listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var client = Listener.AcceptTcpClient();
+                        new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                    }
+                }
+                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+                {
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Stop()
+        {
+            Listener.Stop();
+        }
+
+        private void Serve(TcpClient client)
+        {
+            using (client)
+            using (var reader = new StreamReader(client.GetStream(), new UTF8Encoding(false)))
+            using (var writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" })
+            {
+                try
+                {
+                    var request = reader.ReadLine();
+                    if (request == null) return;
+                    int.TryParse(request, out var platform);
+                    writer.WriteLine(JsonConvert.SerializeObject(new { P = platform, V = Version, I = "", U = "" }));
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,198 @@
+using DxLibDLL;
+using Kowaris_ex.Game;
+using Kowaris_ex.Game.BlockDesign;
+using Kowaris_ex.Game.MatchGame;
+using Kowaris_ex.KeyInput;
+using Kowaris_ex.OnlineMatch;
+using Kowaris_ex.PlayData;
+using Kowaris_ex.Secenes;
+using Kowaris_ex.Secenes.MenuScenes.OnlineMatch;
+using KowarisServer;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Kowaris_ex.Tests
+{
+    /// <summary>
+    /// フリーマッチ（57352）とルームマッチ（57353）のサーバーの代役をテストの中で 127.0.0.1 に立て、
+    /// ゲーム側はプログラムのクラスで、相手のプレイヤーは MatchConnector で直接ロビーの行を送って動かす。
+    /// </summary>
+    public class OnlineMatchTests : IClassFixture<OnlineMatchTests.MatchServices>
+    {
+        public sealed class MatchServices : IDisposable
+        {
+            private readonly FreeMatchService Free = new FreeMatchService();
+            private readonly RoomMatchService Room = new RoomMatchService();
+
+            public MatchServices()
+            {
+                Free.Start(57352);
+                Room.Start(57353);
+            }
+
+            public void Dispose()
+            {
+                Free.Stop();
+                Room.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task FreeMatchPairsTwoSearchingPlayersAndTheGameSendsItsPlayDataToTheOther()
+        {
+            PlayData.Record.Data = new MainData();
+            BlockDesignTemplate.LoadBlockDesign();
+            BlockData.Init();
+            var lobby = new FreeMatchLobbyScene();
+            Assert.True(lobby.Enabled);
+            BaseScene scene = Run(lobby, 30);
+            scene = Run(scene, 1, DX.KEY_INPUT_RETURN); // 対戦相手を探す
+
+            var bob = MatchConnector.Connect(57352);
+            bob.SendData("Login Bob");
+            Assert.Equal("LoginOk", bob.ReceiveDataWait());
+            bob.SendData("Search");
+            Assert.StartsWith("Matched ", bob.ReceiveDataWait());
+
+            // 相手役: 届いた初期データ（ID "0"）をそのまま自分のものとして返し、最初のプレイデータを待つ
+            var bobPlay = Task.Run(() =>
+            {
+                bob.SendData(WaitLine(bob));
+                for (string line = WaitLine(bob); line != null; line = WaitLine(bob))
+                {
+                    if (line.Contains("\"F\":")) return JsonConvert.DeserializeObject<MatchPlayData>(line);
+                }
+                return null;
+            });
+
+            for (int i = 0; i < 600 && !(scene is OnlineMatchGameScene); i++) scene = Run(scene, 1);
+            Assert.Equal("Bob", FreeMatchManager.PairName);
+            Assert.IsType<OnlineMatchGameScene>(scene);
+            for (int i = 0; i < 1200 && !bobPlay.IsCompleted; i++) scene = Run(scene, 1);
+
+            Assert.Equal("0", (await bobPlay).Id);
+            bob.CloseConnection();
+            FreeMatchManager.Logout();
+        }
+
+        [Fact]
+        public void RoomMembersSeeEachOthersJoinRuleReadyFlagAndRemoval()
+        {
+            Assert.True(RoomMatchManager.CreateRoom());
+            Assert.Empty(RoomMatchManager.PairsData);
+
+            var bob = MatchConnector.Connect(57353);
+            bob.SendData($"Enter {RoomMatchManager.RoomId} Bob");
+            var joined = JObject.Parse(bob.ReceiveDataWait());
+            string bobId = (string)joined["Id"];
+            Assert.True((bool)joined["Members"].Single(member => (string)member["Id"] == RoomMatchManager.Id)["IsRoomOwner"]);
+            WaitFor(() => RoomMatchManager.PairsData.ContainsKey(bobId));
+            Assert.Equal("Bob", RoomMatchManager.PairsData[bobId].Name);
+
+            // オーナーのルールとチームの変更がメンバーに届く
+            RoomMatchManager.Rule = MatchRule.LineRace;
+            RoomMatchManager.Line = 100;
+            RoomMatchManager.IsTeamMatch = true;
+            RoomMatchManager.PairsData[bobId].Team = TeamColor.Blue;
+            RoomMatchManager.SendRule();
+            var ruled = JObject.Parse(bob.ReceiveDataWait());
+            Assert.Equal((1, 100, true), ((int)ruled["Rule"], (int)ruled["Line"], (bool)ruled["IsTeamMatch"]));
+            Assert.Equal((int)TeamColor.Blue, (int)ruled["Members"].Single(member => (string)member["Id"] == bobId)["Team"]);
+
+            // メンバーのハンデと準備OKがオーナーに届く
+            bob.SendData("Handicap 3");
+            bob.SendData("Ready True");
+            WaitFor(() => RoomMatchManager.PairsData[bobId].IsMatchOk);
+            Assert.Equal(3, RoomMatchManager.PairsData[bobId].HandicapLevel);
+
+            // 退出させられたメンバーは接続を閉じられる
+            RoomMatchManager.SendDisconnection(bobId);
+            Assert.Empty(RoomMatchManager.PairsData);
+            WaitFor(() => bob.ReceiveData() == null && !bob.CheckConnecting());
+            RoomMatchManager.Logout();
+        }
+
+        [Fact]
+        public void EnteringARoomThatDoesNotExistFails()
+        {
+            Assert.False(RoomMatchManager.EnterRoom("000000"));
+        }
+
+        [Fact]
+        public void WhenAllAreReadyTheRoomRelaysTheMatchAndReportsALostMember()
+        {
+            Assert.True(RoomMatchManager.CreateRoom());
+            var bob = MatchConnector.Connect(57353);
+            bob.SendData($"Enter {RoomMatchManager.RoomId} Bob");
+            string bobId = (string)JObject.Parse(bob.ReceiveDataWait())["Id"];
+            bob.SendData("Ready True");
+            RoomMatchManager.SendMatchOk(true);
+            WaitFor(() => RoomMatchManager.PairsData.TryGetValue(bobId, out var data) && data.IsMatchOk);
+
+            // 対戦中は行をそのまま他のメンバーだけに中継する
+            var connector = RoomMatchManager.Connector;
+            connector.SendData("Empty");
+            Assert.Equal("Empty", SkipRoomStates(bob));
+            bob.SendData("Rematch " + bobId);
+            Assert.Equal("Rematch " + bobId, SkipRoomStates(connector));
+            bob.CloseConnection();
+            Assert.Equal("Remove " + bobId, WaitLine(connector));
+            RoomMatchManager.Logout();
+        }
+
+        // Program と SceneManager の 1 フレーム: 押されているキー、シーンの切り替えと更新、画面の反映
+        private static BaseScene Run(BaseScene scene, int frames, params int[] keys)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                DX.SetHitKeyState(keys);
+                KeyManager.Update();
+                if (scene.NeedsChangeScene)
+                {
+                    scene.CloseScene();
+                    scene = scene.NextScene;
+                }
+                scene.Update();
+                DX.ScreenFlip();
+            }
+            return scene;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!(RoomMatchManager.Update() && condition()) && watch.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(10);
+            }
+            Assert.True(condition());
+        }
+
+        private static string WaitLine(MatchConnector connector)
+        {
+            var watch = Stopwatch.StartNew();
+            string line = null;
+            while (line == null && connector.CheckConnecting() && watch.ElapsedMilliseconds < 20000)
+            {
+                line = connector.ReceiveDataWait();
+            }
+            return line;
+        }
+
+        private static string SkipRoomStates(MatchConnector connector)
+        {
+            string line = WaitLine(connector);
+            while (line.StartsWith("{\"RoomId\""))
+            {
+                line = WaitLine(connector);
+            }
+            return line;
+        }
+    }
+}
