@@ -70,7 +70,7 @@ namespace DxLibDLL
             DrawnStrings.Clear();
             if (!string.IsNullOrEmpty(path) && text != LastLoggedStrings)
             {
-                File.AppendAllText(path, $"frame {FlipCount}\n" + (text.Length > 0 ? text + "\n" : ""), Encoding.UTF8);
+                File.AppendAllText(path, $"frame {FlipCount}\n" + (text.Length > 0 ? text + "\n" : ""), new UTF8Encoding(false));
                 LastLoggedStrings = text;
             }
             return 0;

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
+using static Kowaris_ex.Tests.TestProgram;
 
 namespace Kowaris_ex.Tests
 {
@@ -144,24 +145,6 @@ namespace Kowaris_ex.Tests
             bob.CloseConnection();
             Assert.Equal("Remove " + bobId, WaitLine(connector));
             RoomMatchManager.Logout();
-        }
-
-        // Program と SceneManager の 1 フレーム: 押されているキー、シーンの切り替えと更新、画面の反映
-        private static BaseScene Run(BaseScene scene, int frames, params int[] keys)
-        {
-            for (int i = 0; i < frames; i++)
-            {
-                DX.SetHitKeyState(keys);
-                KeyManager.Update();
-                if (scene.NeedsChangeScene)
-                {
-                    scene.CloseScene();
-                    scene = scene.NextScene;
-                }
-                scene.Update();
-                DX.ScreenFlip();
-            }
-            return scene;
         }
 
         private static void WaitFor(Func<bool> condition)

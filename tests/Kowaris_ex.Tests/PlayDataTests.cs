@@ -15,6 +15,7 @@ using Kowaris_ex.Secenes;
 using Kowaris_ex.Secenes.MenuScenes.Collection;
 using Kowaris_ex.Secenes.MenuScenes.Game;
 using Xunit;
+using static Kowaris_ex.Tests.TestProgram;
 using Record = Kowaris_ex.PlayData.Record;
 
 namespace Kowaris_ex.Tests
@@ -99,7 +100,7 @@ namespace Kowaris_ex.Tests
         [Fact]
         public void AMissionChosenInTheMissionMenuIsPlayedAndRecordedAsCleared()
         {
-            StartLikeProgram();
+            Start();
             BaseScene scene = new MissionMenuScene(1);
 
             scene = Run(scene, 30);
@@ -118,7 +119,7 @@ namespace Kowaris_ex.Tests
         [Fact]
         public void AFinishedGameIsSavedAsAReplayAndPlaysBackFromTheLibraryToTheSameBoard()
         {
-            StartLikeProgram();
+            Start();
             BaseScene scene = new GameScene(GameMode.Endless, GameMode.LineMarathon);
             scene = Run(scene, 200);
             for (int i = 0; i < 40 && !IsOver(scene); i++)
@@ -305,33 +306,6 @@ namespace Kowaris_ex.Tests
 
             Assert.Null(MissionDetails.Load("NoSuchMission", out message));
             Assert.Equal("ミッション NoSuchMission がありません。", message);
-        }
-        // Program が最初のシーンの前にすること（記録、ブロックの見た目、トロフィー）
-        private static void StartLikeProgram()
-        {
-            Record.Data = new MainData { Id = "player-b", VersionValue = typeof(Record).Assembly.GetName().Version.ToString() };
-            Record.InitTrophyNotice();
-            BlockDesignTemplate.LoadBlockDesign();
-            BlockData.Init();
-            Trophy.Init();
-        }
-
-        // Program と SceneManager の 1 フレーム: 押されているキー、シーンの切り替えと更新、画面の反映
-        private static BaseScene Run(BaseScene scene, int frames, params int[] keys)
-        {
-            for (int i = 0; i < frames; i++)
-            {
-                DX.SetHitKeyState(keys);
-                KeyManager.Update();
-                if (scene.NeedsChangeScene)
-                {
-                    scene.CloseScene();
-                    scene = scene.NextScene;
-                }
-                scene.Update();
-                DX.ScreenFlip();
-            }
-            return scene;
         }
 
         // 開いたフォームに答える: リプレイデータ名のフォームにはテストの名前、メッセージには OK

@@ -9,6 +9,7 @@ using Kowaris_ex.PlayData.TrophyData;
 using Kowaris_ex.Secenes;
 using Kowaris_ex.Secenes.MenuScenes.Collection;
 using Xunit;
+using static Kowaris_ex.Tests.TestProgram;
 
 namespace Kowaris_ex.Tests
 {
@@ -119,24 +120,6 @@ namespace Kowaris_ex.Tests
             Assert.Equal("", frames[3][1]);
         }
 
-        // Program と SceneManager の 1 フレーム: 押されているキー、シーンの切り替えと更新、画面の反映
-        private static BaseScene Run(BaseScene scene, int frames, params int[] keys)
-        {
-            for (int i = 0; i < frames; i++)
-            {
-                DX.SetHitKeyState(keys);
-                KeyManager.Update();
-                if (scene.NeedsChangeScene)
-                {
-                    scene.CloseScene();
-                    scene = scene.NextScene;
-                }
-                scene.Update();
-                DX.ScreenFlip();
-            }
-            return scene;
-        }
-
         // 記録のフレーム毎の行（先頭はフレーム番号、以降は "x,y 文字列"）
         private static string[][] Frames(string log)
         {
@@ -146,24 +129,6 @@ namespace Kowaris_ex.Tests
         private static bool Shows(string[] frame, string text)
         {
             return frame.Any(line => line.EndsWith(" " + text));
-        }
-
-        // DX の代役の画面テキストの記録をとる
-        private static string WithScreenLog(Action action)
-        {
-            string path = Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("DXLIB_TEXT_LOG", path);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("DXLIB_TEXT_LOG", null);
-            }
-            string log = File.ReadAllText(path);
-            File.Delete(path);
-            return log;
         }
     }
 }

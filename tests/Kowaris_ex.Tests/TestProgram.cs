@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using DxLibDLL;
+using Kowaris_ex.DxUtility;
+using Kowaris_ex.Game;
+using Kowaris_ex.Game.BlockDesign;
+using Kowaris_ex.KeyInput;
+using Kowaris_ex.PlayData;
+using Kowaris_ex.PlayData.TrophyData;
+using Kowaris_ex.Secenes;
+
+namespace Kowaris_ex.Tests
+{
+    /// <summary>
+    /// テストからゲームを Program.Main と同じ順に準備し、SceneManager と同じ 1 フレームを回す
+    /// </summary>
+    internal static class TestProgram
+    {
+        /// <summary>Program.Main が最初のシーンの前にすること（新しい記録、ブロックの見た目、サウンド設定、トロフィー）</summary>
+        public static void Start()
+        {
+            Directory.CreateDirectory(PublicFolders.UserDataFolder);
+            Record.Data = new MainData { Id = "test-player", VersionValue = typeof(Record).Assembly.GetName().Version.ToString() };
+            Record.InitTrophyNotice();
+            BlockDesignTemplate.LoadBlockDesign();
+            DxSound.LoadSetting();
+            BlockData.Init();
+            Trophy.Init();
+        }
+
+        /// <summary>Program と SceneManager の 1 フレーム: 押されているキー、シーンの切り替えと更新、画面の反映</summary>
+        public static BaseScene Run(BaseScene scene, int frames, params int[] keys)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                DX.SetHitKeyState(keys);
+                KeyManager.Update();
+                if (scene.NeedsChangeScene)
+                {
+                    scene.CloseScene();
+                    scene = scene.NextScene;
+                }
+
+                scene.Update();
+                DX.ScreenFlip();
+            }
+
+            DX.SetHitKeyState();
+            return scene;
+        }
+
+        /// <summary>キーを 1 フレーム押して 1 フレーム離す</summary>
+        public static BaseScene Press(BaseScene scene, int key) => Run(Run(scene, 1, key), 1);
+
+        /// <summary>DX の代役の画面テキストの記録をとる</summary>
+        public static string WithScreenLog(Action action)
+        {
+            string path = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("DXLIB_TEXT_LOG", path);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("DXLIB_TEXT_LOG", null);
+            }
+
+            string log = File.ReadAllText(path);
+            File.Delete(path);
+            return log;
+        }
+    }
+}
