@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace KowarisServer
 {
-    public sealed class FreeMatchService
+    public sealed class FreeMatchService : LineService
     {
         private sealed class Player
         {
@@ -23,39 +23,18 @@ namespace KowarisServer
         }
 
         private readonly List<Player> Players = new List<Player>();
-        private TcpListener Listener;
-
-        public void Start(int port)
+        public override void Stop()
         {
-            Listener = new TcpListener(IPAddress.Loopback, port);
-            Listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var player = new Player { Client = Listener.AcceptTcpClient() };
-                        new Thread(() => Serve(player)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
-                {
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            Listener.Stop();
+            base.Stop();
             lock (Players)
             {
                 Players.ForEach(player => player.Client.Close());
             }
         }
 
-        private void Serve(Player player)
+        protected override void Serve(TcpClient client)
         {
+            var player = new Player { Client = client };
             var reader = new StreamReader(player.Client.GetStream(), new UTF8Encoding(false));
             player.Writer = new StreamWriter(player.Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
             lock (Players)

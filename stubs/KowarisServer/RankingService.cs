@@ -16,7 +16,7 @@ using System.Threading;
 
 namespace KowarisServer
 {
-    public sealed class RankingService
+    public sealed class RankingService : LineService
     {
         private sealed class Entry
         {
@@ -30,34 +30,8 @@ namespace KowarisServer
         }
 
         private readonly Dictionary<(int Board, string Id), Entry> Entries = new Dictionary<(int, string), Entry>();
-        private TcpListener Listener;
 
-        public void Start(int port)
-        {
-            Listener = new TcpListener(IPAddress.Loopback, port);
-            Listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var client = Listener.AcceptTcpClient();
-                        new Thread(() => Serve(client)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
-                {
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            Listener.Stop();
-        }
-
-        private void Serve(TcpClient client)
+        protected override void Serve(TcpClient client)
         {
             using (client)
             using (var reader = new StreamReader(client.GetStream(), new UTF8Encoding(false)))

@@ -15,7 +15,7 @@ using System.Threading;
 
 namespace KowarisServer
 {
-    public sealed class RoomMatchService
+    public sealed class RoomMatchService : LineService
     {
         private sealed class Member
         {
@@ -47,39 +47,18 @@ namespace KowarisServer
         private readonly List<TcpClient> Clients = new List<TcpClient>();
         private readonly Random Random = new Random();
         private int LastMemberId;
-        private TcpListener Listener;
-
-        public void Start(int port)
+        public override void Stop()
         {
-            Listener = new TcpListener(IPAddress.Loopback, port);
-            Listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var member = new Member { Client = Listener.AcceptTcpClient() };
-                        new Thread(() => Serve(member)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
-                {
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            Listener.Stop();
+            base.Stop();
             lock (Rooms)
             {
                 Clients.ForEach(client => client.Close());
             }
         }
 
-        private void Serve(Member member)
+        protected override void Serve(TcpClient client)
         {
+            var member = new Member { Client = client };
             var reader = new StreamReader(member.Client.GetStream(), new UTF8Encoding(false));
             member.Writer = new StreamWriter(member.Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
             lock (Rooms)

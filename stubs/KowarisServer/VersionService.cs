@@ -10,42 +10,16 @@ using System.Threading;
 
 namespace KowarisServer
 {
-    public sealed class VersionService
+    public sealed class VersionService : LineService
     {
         private readonly string Version;
-        private TcpListener Listener;
 
         public VersionService(string version)
         {
             Version = version;
         }
 
-        public void Start(int port)
-        {
-            Listener = new TcpListener(IPAddress.Loopback, port);
-            Listener.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var client = Listener.AcceptTcpClient();
-                        new Thread(() => Serve(client)) { IsBackground = true }.Start();
-                    }
-                }
-                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
-                {
-                }
-            }) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            Listener.Stop();
-        }
-
-        private void Serve(TcpClient client)
+        protected override void Serve(TcpClient client)
         {
             using (client)
             using (var reader = new StreamReader(client.GetStream(), new UTF8Encoding(false)))

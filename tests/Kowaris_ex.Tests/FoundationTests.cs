@@ -1,4 +1,8 @@
+using System;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using Kowaris_ex.Game;
 using Kowaris_ex.Game.BlockDesign;
 using Kowaris_ex.PlayData;
 using Kowaris_ex.Prameters;
@@ -93,6 +97,30 @@ namespace Kowaris_ex.Tests
                 settings.BlockDesign = design;
                 settings.BlockColor1 = color;
                 BlockDesignTemplate.LoadBlockDesign();
+            }
+        }
+
+        [Fact]
+        public void BackgroundRotationStaysInTheListAfterRotatingAnEmptyOne()
+        {
+            var background = BackgroundImage.BackImage;
+            var images = background.Images.ToList();
+            int selected = background.SelectedIndex;
+            try
+            {
+                background.Images.Clear();
+                background.Init();
+                background.Init();
+                Assert.True(background.LoadImage(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Image", "GameBack", "Default.png")));
+
+                background.Init();
+                Assert.Equal("Default.png", background.SelectedImage);
+            }
+            finally
+            {
+                background.Images.Clear();
+                background.Images.AddRange(images);
+                background.SelectedIndex = selected;
             }
         }
     }

@@ -331,7 +331,7 @@ namespace Kowaris_ex.Game
              orderby Guid.NewGuid()
              select img);
             SelectedIndex++;
-            if (SelectedIndex == ImageCount)
+            if (ImageCount <= SelectedIndex)
             {
                 SelectedIndex = 0;
             }

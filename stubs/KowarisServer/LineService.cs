@@ -1,0 +1,43 @@
+// 壊リスex のサーバーの代役（スタンドイン）の一部: ループバックで待ち受け、接続ごとのスレッドで一行ずつの UTF-8 の文字列をやりとりするサービスの共通部分。
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace KowarisServer
+{
+    public abstract class LineService
+    {
+        private TcpListener Listener;
+
+        public void Start(int port)
+        {
+            Listener = new TcpListener(IPAddress.Loopback, port);
+            Listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var client = Listener.AcceptTcpClient();
+                        new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                    }
+                }
+                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+                {
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        public virtual void Stop()
+        {
+            Listener.Stop();
+        }
+
+        /// <summary>
+        /// 1 つの接続を扱う（接続ごとのスレッドで呼ばれる）
+        /// </summary>
+        protected abstract void Serve(TcpClient client);
+    }
+}
