@@ -14,6 +14,7 @@ using Kowaris_ex.PlayData.TrophyData;
 using Kowaris_ex.Secenes;
 using Kowaris_ex.Secenes.MenuScenes.Game;
 using Xunit;
+using static Kowaris_ex.Tests.TestProgram;
 using Record = Kowaris_ex.PlayData.Record;
 
 namespace Kowaris_ex.Tests
@@ -27,13 +28,7 @@ namespace Kowaris_ex.Tests
         /// <summary>Program.Main の準備のうち、プレイに要るもの</summary>
         public GameTests()
         {
-            Directory.CreateDirectory(PublicFolders.UserDataFolder);
-            BlockDesignTemplate.LoadBlockDesign();
-            DxSound.LoadSetting();
-            BlockData.Init();
-            Record.Data = new MainData();
-            Record.InitTrophyNotice();
-            Trophy.Init();
+            Start();
         }
 
         [Fact]
@@ -126,6 +121,24 @@ namespace Kowaris_ex.Tests
             Assert.Equal(4, Record.Data.Training.SpeedLines);
             Assert.Equal(4, Record.Data.TotalRecord.Lines);
             Assert.Equal(MinoType.I, Assert.Single(Record.Data.TotalRecord.AppearedMinos));
+        }
+
+        [Fact]
+        public void TrainingWithTheCpuAssistRunsToGameOver()
+        {
+            var settings = new TrainingSettings();
+            settings.CpuAssist.ValueBool = true;
+            BaseScene scene = Run(Press(Press(Run(new TrainingMenuScene(settings), 30), Up), OK), 300);
+
+            string log = WithScreenLog(() =>
+            {
+                for (int i = 0; i < 60; i++)
+                {
+                    scene = Run(Press(scene, HardDrop), 30);
+                }
+            });
+
+            Assert.Contains("GAME OVER", log);
         }
 
         [Fact]
@@ -313,49 +326,6 @@ namespace Kowaris_ex.Tests
             {
                 game.UpdateData();
             }
-        }
-
-        /// <summary>Program と SceneManager の 1 フレーム: 押されているキー、シーンの切り替えと更新、画面の反映</summary>
-        private static BaseScene Run(BaseScene scene, int frames, params int[] keys)
-        {
-            for (int i = 0; i < frames; i++)
-            {
-                DX.SetHitKeyState(keys);
-                KeyManager.Update();
-                if (scene.NeedsChangeScene)
-                {
-                    scene.CloseScene();
-                    scene = scene.NextScene;
-                }
-
-                scene.Update();
-                DX.ScreenFlip();
-            }
-
-            DX.SetHitKeyState();
-            return scene;
-        }
-
-        /// <summary>キーを 1 フレーム押して 1 フレーム離す</summary>
-        private static BaseScene Press(BaseScene scene, int key) => Run(Run(scene, 1, key), 1);
-
-        /// <summary>DX の代役の画面テキストの記録をとる</summary>
-        private static string WithScreenLog(Action action)
-        {
-            string path = Path.GetTempFileName();
-            Environment.SetEnvironmentVariable("DXLIB_TEXT_LOG", path);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("DXLIB_TEXT_LOG", null);
-            }
-
-            string log = File.ReadAllText(path);
-            File.Delete(path);
-            return log;
         }
     }
 }

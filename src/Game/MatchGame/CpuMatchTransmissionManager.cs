@@ -939,7 +939,7 @@ namespace Kowaris_ex.Game.MatchGame
                         }
                     }
 
-                    if (isEnablePass)
+                    if (isEnablePass && underBlock != null)
                     {
                         var trueBlockHP = 0;
                         if (metalHole.X == target.DamageIndex)
