@@ -10,6 +10,7 @@ using Kowaris_ex.Secenes.MenuScenes;
 using Kowaris_ex.Secenes.MenuScenes.Help;
 using Kowaris_ex.Secenes.MenuScenes.Help.HelpContent;
 using Xunit;
+using static Kowaris_ex.Tests.TestProgram;
 
 namespace Kowaris_ex.Tests
 {
@@ -124,11 +125,6 @@ namespace Kowaris_ex.Tests
                 scene = TestProgram.Run(scene, 1);
             Assert.True(done(scene));
             return scene;
-        }
-
-        private static object Field(Type type, object scene, string name)
-        {
-            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene);
         }
     }
 }

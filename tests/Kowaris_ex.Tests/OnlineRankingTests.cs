@@ -129,25 +129,22 @@ namespace Kowaris_ex.Tests
             var service = new VersionService(serverVersion);
             service.Start(57350);
             string shown = null;
-            using (var timer = new Timer { Interval = 100 })
+            try
             {
-                timer.Tick += (sender, e) =>
+                bool result = false;
+                TestProgram.AnswerDialogs(form =>
                 {
-                    foreach (var form in Application.OpenForms.OfType<UpdateForm>().ToArray())
+                    if (form is UpdateForm)
                     {
                         shown = string.Join("\n", form.Controls.Cast<Control>().Select(c => c.Text));
                         form.DialogResult = DialogResult.Cancel;
                     }
-                };
-                timer.Start();
-                try
-                {
-                    return (UpdateChecker.Execute(), shown);
-                }
-                finally
-                {
-                    service.Stop();
-                }
+                }, () => result = UpdateChecker.Execute());
+                return (result, shown);
+            }
+            finally
+            {
+                service.Stop();
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DxLibDLL;
 using Kowaris_ex.Game;
@@ -78,19 +77,11 @@ namespace Kowaris_ex.Tests
 
             // Record.Load の「続行しますか？」に「はい」と答える
             string question = null;
-            using (var timer = new Timer { Interval = 100 })
+            AnswerDialogs(form =>
             {
-                timer.Tick += (sender, e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                    {
-                        question = form.Text;
-                        form.DialogResult = DialogResult.Yes;
-                    }
-                };
-                timer.Start();
-                Assert.True(Record.Load());
-            }
+                question = form.Text;
+                form.DialogResult = DialogResult.Yes;
+            }, () => Assert.True(Record.Load()));
 
             Assert.NotNull(question);
             Assert.False(string.IsNullOrEmpty(Record.Data.Id));
@@ -134,7 +125,13 @@ namespace Kowaris_ex.Tests
             scene = Run(scene, 120);
             scene = Run(scene, 1, DX.KEY_INPUT_DOWN);
             scene = Run(scene, 1);
-            AnswerDialogs(() => scene = Run(scene, 1, DX.KEY_INPUT_RETURN));
+            // リプレイデータ名のフォームにはテストの名前、メッセージには OK で答える
+            AnswerDialogs(form =>
+            {
+                if (form is ReplaySaveForm saveForm)
+                    saveForm.ReplayDataName = ReplayName;
+                form.DialogResult = DialogResult.OK;
+            }, () => scene = Run(scene, 1, DX.KEY_INPUT_RETURN));
             ReplayDetails saved = ReplayDetails.Load(Path.Combine(PublicFolders.ReplayDataFolder, ReplayName + ".dat"), out string message);
             Assert.True(saved != null, message);
             Assert.NotEmpty(saved.ReplayCodes);
@@ -148,7 +145,7 @@ namespace Kowaris_ex.Tests
             scene = Run(scene, 1, DX.KEY_INPUT_RETURN);
             scene = Run(scene, 60);
             Assert.IsType<ReplayScene>(scene);
-            for (int i = 0; i < 100 && !(bool)Field(scene, "IsFinished"); i++)
+            for (int i = 0; i < 100 && !(bool)Field(scene.GetType(), scene, "IsFinished"); i++)
                 scene = Run(scene, 60);
             Assert.Equal(board, Board(scene));
         }
@@ -308,40 +305,16 @@ namespace Kowaris_ex.Tests
             Assert.Equal("ミッション NoSuchMission がありません。", message);
         }
 
-        // 開いたフォームに答える: リプレイデータ名のフォームにはテストの名前、メッセージには OK
-        private void AnswerDialogs(Action action)
-        {
-            using (var timer = new Timer { Interval = 100 })
-            {
-                timer.Tick += (sender, e) =>
-                {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                    {
-                        if (form is ReplaySaveForm saveForm)
-                            saveForm.ReplayDataName = ReplayName;
-                        form.DialogResult = DialogResult.OK;
-                    }
-                };
-                timer.Start();
-                action();
-            }
-        }
-
-        private static object Field(BaseScene scene, string name)
-        {
-            return scene.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene);
-        }
-
         private static bool IsOver(BaseScene scene)
         {
-            var game = (GameManager)Field(scene, "Game");
-            return game.IsGameover || (bool)Field(scene, "IsFinished");
+            var game = (GameManager)Field(scene.GetType(), scene, "Game");
+            return game.IsGameover || (bool)Field(scene.GetType(), scene, "IsFinished");
         }
 
         // 盤面の行（. は空き、M はメタル、数字は色）
         private static string[] Board(BaseScene scene)
         {
-            return ((GameManager)Field(scene, "Game")).GetBlocks()
+            return ((GameManager)Field(scene.GetType(), scene, "Game")).GetBlocks()
                 .Select(row => string.Concat(row.Select(block => block.IsNone ? "." : block.IsMetal ? "M" : ((int)block.BlockColor).ToString())))
                 .ToArray();
         }

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using DxLibDLL;
 using Kowaris_ex.DxUtility;
 using Kowaris_ex.Game;
@@ -69,6 +72,23 @@ namespace Kowaris_ex.Tests
             string log = File.ReadAllText(path);
             File.Delete(path);
             return log;
+        }
+
+        /// <summary>action の間、開いたフォーム（メッセージボックスやダイアログ）に answer で答える</summary>
+        public static void AnswerDialogs(Action<Form> answer, Action action)
+        {
+            using (var timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) => Array.ForEach(Application.OpenForms.Cast<Form>().ToArray(), answer);
+                timer.Start();
+                action();
+            }
+        }
+
+        /// <summary>type で宣言された非公開フィールドの値</summary>
+        public static object Field(Type type, object target, string name)
+        {
+            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
         }
     }
 }
