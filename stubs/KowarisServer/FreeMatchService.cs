@@ -4,9 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 
 namespace KowarisServer
@@ -34,26 +32,12 @@ namespace KowarisServer
 
         protected override void Serve(TcpClient client)
         {
-            var player = new Player { Client = client };
-            var reader = new StreamReader(player.Client.GetStream(), new UTF8Encoding(false));
-            player.Writer = new StreamWriter(player.Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+            var player = new Player { Client = client, Writer = NewWriter(client) };
             lock (Players)
             {
                 Players.Add(player);
             }
-            try
-            {
-                for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
-                {
-                    lock (Players)
-                    {
-                        Receive(player, line);
-                    }
-                }
-            }
-            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
-            {
-            }
+            ReadLines(client, Players, line => Receive(player, line));
             lock (Players)
             {
                 Players.Remove(player);

@@ -1,7 +1,9 @@
 // 壊リスex のサーバーの代役（スタンドイン）の一部: ループバックで待ち受け、接続ごとのスレッドで一行ずつの UTF-8 の文字列をやりとりするサービスの共通部分。
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 namespace KowarisServer
@@ -39,5 +41,34 @@ namespace KowarisServer
         /// 1 つの接続を扱う（接続ごとのスレッドで呼ばれる）
         /// </summary>
         protected abstract void Serve(TcpClient client);
+
+        /// <summary>
+        /// 一行ずつの UTF-8 で書き込むライター
+        /// </summary>
+        protected static StreamWriter NewWriter(TcpClient client)
+        {
+            return new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+        }
+
+        /// <summary>
+        /// 接続が切れるまで一行ずつ読み、gate をロックして receive に渡す
+        /// </summary>
+        protected static void ReadLines(TcpClient client, object gate, Action<string> receive)
+        {
+            var reader = new StreamReader(client.GetStream(), new UTF8Encoding(false));
+            try
+            {
+                for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
+                {
+                    lock (gate)
+                    {
+                        receive(line);
+                    }
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+            }
+        }
     }
 }

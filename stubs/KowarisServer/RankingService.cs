@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -35,7 +34,7 @@ namespace KowarisServer
         {
             using (client)
             using (var reader = new StreamReader(client.GetStream(), new UTF8Encoding(false)))
-            using (var writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" })
+            using (var writer = NewWriter(client))
             {
                 try
                 {

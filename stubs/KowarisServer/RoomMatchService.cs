@@ -8,9 +8,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 
 namespace KowarisServer
@@ -58,26 +56,12 @@ namespace KowarisServer
 
         protected override void Serve(TcpClient client)
         {
-            var member = new Member { Client = client };
-            var reader = new StreamReader(member.Client.GetStream(), new UTF8Encoding(false));
-            member.Writer = new StreamWriter(member.Client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
+            var member = new Member { Client = client, Writer = NewWriter(client) };
             lock (Rooms)
             {
                 Clients.Add(member.Client);
             }
-            try
-            {
-                for (string line = reader.ReadLine(); line != null; line = reader.ReadLine())
-                {
-                    lock (Rooms)
-                    {
-                        Receive(member, line);
-                    }
-                }
-            }
-            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
-            {
-            }
+            ReadLines(client, Rooms, line => Receive(member, line));
             lock (Rooms)
             {
                 Clients.Remove(member.Client);

@@ -3,7 +3,6 @@
 using Newtonsoft.Json;
 using System;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -23,7 +22,7 @@ namespace KowarisServer
         {
             using (client)
             using (var reader = new StreamReader(client.GetStream(), new UTF8Encoding(false)))
-            using (var writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" })
+            using (var writer = NewWriter(client))
             {
                 try
                 {
