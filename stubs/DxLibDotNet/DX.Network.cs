@@ -63,7 +63,11 @@ namespace DxLibDLL
         {
             try
             {
-                return GetNetWork(netHandle).Receive(buffer, length, SocketFlags.None);
+                // GetLostNetWork の Poll と Available の間に他のスレッドが読み切ると切断と見誤るため、同じロックの中で受信する
+                lock (NetWorks)
+                {
+                    return GetNetWork(netHandle).Receive(buffer, length, SocketFlags.None);
+                }
             }
             catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is KeyNotFoundException)
             {

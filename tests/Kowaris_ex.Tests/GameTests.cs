@@ -68,21 +68,20 @@ namespace Kowaris_ex.Tests
         }
 
         [Fact]
-        public void EndlessLineMarathonEndsWhenThreeMinosClearNoLine()
+        public void EndlessLineMarathonEndsOnceTheMinosOutrunTheClearedLines()
         {
             BaseScene scene = Run(Press(Run(new EndlessMenuScene(1), 30), OK), 300);
-            string log = WithScreenLog(() =>
+            // 下のメタルラインの穴は乱数なので、ミノが穴を埋めてラインが消えることもある。終わるまで落とし続ける
+            string log = "";
+            for (int i = 0; i < 30 && !log.Contains("FINISH!"); i++)
             {
-                for (int i = 0; i < 4; i++)
-                {
-                    scene = Run(Press(scene, HardDrop), 60);
-                }
-            });
+                log += WithScreenLog(() => scene = Run(Press(scene, HardDrop), 60));
+            }
 
             Assert.Contains("FINISH!", log);
-            Assert.Contains("Record 0 Lines", log);
+            Assert.Contains($"Record {Record.Data.TotalRecord.Lines} Lines", log);
             Assert.Equal(1, Record.Data.Endless.PlayCountLineMarathon);
-            Assert.Equal(3, Record.Data.TotalRecord.TotalMino);
+            Assert.True(Record.Data.TotalRecord.Lines + 3 <= Record.Data.TotalRecord.TotalMino);
         }
 
         [Fact]
