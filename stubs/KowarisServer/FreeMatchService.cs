@@ -41,7 +41,7 @@ namespace KowarisServer
             lock (Players)
             {
                 Players.Remove(player);
-                if (player.Pair != null) Send(player.Pair, "Remove 0");
+                if (player.Pair != null) Send(player.Pair.Writer, "Remove 0");
             }
             player.Client.Close();
         }
@@ -50,7 +50,7 @@ namespace KowarisServer
         {
             if (player.Pair != null)
             {
-                Send(player.Pair, line);
+                Send(player.Pair.Writer, line);
                 return;
             }
 
@@ -59,7 +59,7 @@ namespace KowarisServer
             {
                 case "Login":
                     player.Name = words[1];
-                    Send(player, "LoginOk");
+                    Send(player.Writer, "LoginOk");
                     break;
                 case "Search":
                     var pair = Players.Find(other => other.IsSearching && other != player);
@@ -68,23 +68,12 @@ namespace KowarisServer
                     pair.IsSearching = false;
                     pair.Pair = player;
                     player.Pair = pair;
-                    Send(pair, "Matched " + player.Name);
-                    Send(player, "Matched " + pair.Name);
+                    Send(pair.Writer, "Matched " + player.Name);
+                    Send(player.Writer, "Matched " + pair.Name);
                     break;
                 case "Cancel":
                     player.IsSearching = false;
                     break;
-            }
-        }
-
-        private static void Send(Player player, string line)
-        {
-            try
-            {
-                player.Writer.WriteLine(line);
-            }
-            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
-            {
             }
         }
     }

@@ -51,6 +51,20 @@ namespace KowarisServer
         }
 
         /// <summary>
+        /// 一行を書き込む（相手が切断していれば捨てる）
+        /// </summary>
+        protected static void Send(StreamWriter writer, string line)
+        {
+            try
+            {
+                writer.WriteLine(line);
+            }
+            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
+            {
+            }
+        }
+
+        /// <summary>
         /// 接続が切れるまで一行ずつ読み、gate をロックして receive に渡す
         /// </summary>
         protected static void ReadLines(TcpClient client, object gate, Action<string> receive)

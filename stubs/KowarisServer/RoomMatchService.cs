@@ -77,7 +77,7 @@ namespace KowarisServer
             {
                 room.Members.ForEach(other =>
                 {
-                    if (other != member) Send(other, line);
+                    if (other != member) Send(other.Writer, line);
                 });
                 return;
             }
@@ -95,7 +95,7 @@ namespace KowarisServer
                 case "Enter":
                     if (!Rooms.TryGetValue(words[1], out room) || room.IsPlaying || room.Members.Count == MaxMembers)
                     {
-                        Send(member, "NoRoom");
+                        Send(member.Writer, "NoRoom");
                         return;
                     }
                     Join(member, room, words[2], false);
@@ -146,7 +146,7 @@ namespace KowarisServer
 
             if (room.IsPlaying)
             {
-                room.Members.ForEach(other => Send(other, "Remove " + member.Id));
+                room.Members.ForEach(other => Send(other.Writer, "Remove " + member.Id));
                 if (room.Members.Count == 0) Rooms.Remove(room.RoomId);
             }
             else if (member.IsRoomOwner)
@@ -166,22 +166,11 @@ namespace KowarisServer
         /// </summary>
         private static void SendRoom(Room room)
         {
-            room.Members.ForEach(member => Send(member, JsonConvert.SerializeObject(new
+            room.Members.ForEach(member => Send(member.Writer, JsonConvert.SerializeObject(new
             {
                 room.RoomId, member.Id, room.Rule, room.Line, room.Mode, room.ExSkill, room.IsTeamMatch, room.Members
             })));
             room.IsPlaying = 1 < room.Members.Count && room.Members.TrueForAll(member => member.IsMatchOk);
-        }
-
-        private static void Send(Member member, string line)
-        {
-            try
-            {
-                member.Writer.WriteLine(line);
-            }
-            catch (Exception e) when (e is IOException || e is ObjectDisposedException)
-            {
-            }
         }
     }
 }

@@ -28,18 +28,16 @@ namespace Kowaris_ex.Tests
         private static readonly int OK = KeyManager.OK.Code, Cancel = KeyManager.Cancel.Code, Up = KeyManager.MenuUp.Code, Down = KeyManager.MenuDown.Code,
             Left = KeyManager.MenuLeft.Code, Right = KeyManager.MenuRight.Code, PageLeft = KeyManager.MenuPageLeft.Code, PageRight = KeyManager.MenuPageRight.Code;
 
-        private static readonly string SaveFile = Path.Combine(PublicFolders.UserDataFolder, "Save.dat");
-
         // テストが書き換える設定、Save.dat、ユーザーフォルダに置くファイルを元に戻すため
         private readonly Dictionary<string, object> SavedSettings = Settings.Default.Properties.Cast<SettingsProperty>().ToDictionary(property => property.Name, property => Settings.Default[property.Name]);
-        private readonly byte[] UserSaveFile;
+        private readonly Action RestoreSaveFile;
         private readonly string UserFileName = "MenuJobsTests-" + Guid.NewGuid().ToString("N");
 
         public MenuJobsTests()
         {
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Directory.CreateDirectory(PublicFolders.UserDataFolder);
-            UserSaveFile = File.Exists(SaveFile) ? File.ReadAllBytes(SaveFile) : null;
+            RestoreSaveFile = TestProgram.KeepSaveFile();
             TestProgram.Start();
             Settings.Default.BasicRuleTutorial = true;
         }
@@ -51,10 +49,7 @@ namespace Kowaris_ex.Tests
             Settings.Default.Save();
             BlockDesignTemplate.LoadBlockDesign();
             DxSound.LoadSetting();
-            if (UserSaveFile != null)
-                File.WriteAllBytes(SaveFile, UserSaveFile);
-            else
-                File.Delete(SaveFile);
+            RestoreSaveFile();
             foreach (string folder in new[] { PublicFolders.GameBackFolder, PublicFolders.GameBgmFolder })
                 File.Delete(Path.Combine(folder, UserFileName + (folder == PublicFolders.GameBackFolder ? ".png" : ".mp3")));
         }
@@ -362,7 +357,7 @@ namespace Kowaris_ex.Tests
         [Fact]
         public void DataClearCanBeDeclinedOrCancelledDuringTheCountdown()
         {
-            File.Delete(SaveFile);
+            File.Delete(TestProgram.SaveFile);
             Record.Data.StartupCount = 12;
             BaseScene scene = Keys(new MainMenuScene(), Right, Down, OK, Down, Down, Down, Down, Down, OK);
 
@@ -375,7 +370,7 @@ namespace Kowaris_ex.Tests
             scene = Keys(scene, OK);
             Assert.IsType<OptionMenuScene>(scene);
             Assert.Equal(12, Record.Data.StartupCount);
-            Assert.False(File.Exists(SaveFile));
+            Assert.False(File.Exists(TestProgram.SaveFile));
         }
 
         /// <summary>非同期の読み込みを待ちながら、条件が成り立つまで（3 秒まで）フレームを回す</summary>

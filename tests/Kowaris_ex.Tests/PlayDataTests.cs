@@ -21,10 +21,8 @@ namespace Kowaris_ex.Tests
 {
     public class PlayDataTests : IDisposable
     {
-        private static readonly string SaveFile = Path.Combine(PublicFolders.UserDataFolder, "Save.dat");
-
         // テストが書き換える Save.dat とリプレイデータを元に戻すため
-        private readonly byte[] UserSaveFile;
+        private readonly Action RestoreSaveFile;
         private readonly string ReplayName = "PlayDataTests-" + Guid.NewGuid().ToString("N");
 
         public PlayDataTests()
@@ -32,15 +30,12 @@ namespace Kowaris_ex.Tests
             // Program と同じく exe のフォルダから Mission/ などを読む
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             Directory.CreateDirectory(PublicFolders.UserDataFolder);
-            UserSaveFile = File.Exists(SaveFile) ? File.ReadAllBytes(SaveFile) : null;
+            RestoreSaveFile = KeepSaveFile();
         }
 
         public void Dispose()
         {
-            if (UserSaveFile != null)
-                File.WriteAllBytes(SaveFile, UserSaveFile);
-            else
-                File.Delete(SaveFile);
+            RestoreSaveFile();
             foreach (var file in ReplayDataFile.GetDataFiles().Where(file => file.DataName.StartsWith(ReplayName)))
                 file.DeleteFile(out _);
         }

@@ -19,6 +19,9 @@ namespace Kowaris_ex.Tests
     /// </summary>
     internal static class TestProgram
     {
+        /// <summary>Record が読み書きするユーザーの Save.dat</summary>
+        public static readonly string SaveFile = Path.Combine(PublicFolders.UserDataFolder, "Save.dat");
+
         /// <summary>Program.Main が最初のシーンの前にすること（新しい記録、ブロックの見た目、サウンド設定、トロフィー）</summary>
         public static void Start()
         {
@@ -83,6 +86,19 @@ namespace Kowaris_ex.Tests
                 timer.Start();
                 action();
             }
+        }
+
+        /// <summary>今の Save.dat を読んでおき、テストの後でそれに戻す（無かったなら消す）処理を返す</summary>
+        public static Action KeepSaveFile()
+        {
+            byte[] saved = File.Exists(SaveFile) ? File.ReadAllBytes(SaveFile) : null;
+            return () =>
+            {
+                if (saved != null)
+                    File.WriteAllBytes(SaveFile, saved);
+                else
+                    File.Delete(SaveFile);
+            };
         }
 
         /// <summary>type で宣言された非公開フィールドの値</summary>
