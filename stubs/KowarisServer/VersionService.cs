@@ -1,5 +1,5 @@
 // 壊リスex のサーバーの代役（スタンドイン）の一部: バージョン確認。
-// プラットフォームの番号の一行を受け取り、PlatformVersionInfo の JSON 一行 {"P":番号,"V":バージョン,"I":"","U":""} を返す。
+// プラットフォームの番号の一行を受け取り、PlatformVersionInfo の JSON 一行 {"P":番号,"V":バージョン,"I":お知らせ,"U":ダウンロードページ} を返す。
 using Newtonsoft.Json;
 using System;
 using System.IO;
@@ -12,10 +12,14 @@ namespace KowarisServer
     public sealed class VersionService : LineService
     {
         private readonly string Version;
+        private readonly string Url;
+        private readonly string Notice;
 
-        public VersionService(string version)
+        public VersionService(string version, string url, string notice)
         {
             Version = version;
+            Url = url;
+            Notice = notice;
         }
 
         protected override void Serve(TcpClient client)
@@ -29,7 +33,7 @@ namespace KowarisServer
                     var request = reader.ReadLine();
                     if (request == null) return;
                     int.TryParse(request, out var platform);
-                    writer.WriteLine(JsonConvert.SerializeObject(new { P = platform, V = Version, I = "", U = "" }));
+                    writer.WriteLine(JsonConvert.SerializeObject(new { P = platform, V = Version, I = Notice, U = Url }));
                 }
                 catch (IOException)
                 {

@@ -26,7 +26,8 @@ namespace Kowaris_ex.Tests
     public class MenuJobsTests : IDisposable
     {
         private static readonly int OK = KeyManager.OK.Code, Cancel = KeyManager.Cancel.Code, Up = KeyManager.MenuUp.Code, Down = KeyManager.MenuDown.Code,
-            Left = KeyManager.MenuLeft.Code, Right = KeyManager.MenuRight.Code, PageLeft = KeyManager.MenuPageLeft.Code, PageRight = KeyManager.MenuPageRight.Code;
+            Left = KeyManager.MenuLeft.Code, Right = KeyManager.MenuRight.Code, PageLeft = KeyManager.MenuPageLeft.Code, PageRight = KeyManager.MenuPageRight.Code,
+            Option = KeyManager.Option.Code;
 
         // テストが書き換える設定、Save.dat、ユーザーフォルダに置くファイルを元に戻すため
         private readonly Dictionary<string, object> SavedSettings = Settings.Default.Properties.Cast<SettingsProperty>().ToDictionary(property => property.Name, property => Settings.Default[property.Name]);
@@ -294,14 +295,16 @@ namespace Kowaris_ex.Tests
         }
 
         [Fact]
-        public void AnImageInTheBackgroundMyListIsSetAndDeleted()
+        public void AnImageInTheBackgroundMyListIsSetAndDeletedAndTheSetOneOutlastsSelectDeletingTheOthers()
         {
             // 利用者の画像はテストの間だけ一覧から外し、置いた画像を追加のファイルダイアログの後と同じく一覧に読み込む
             var others = BackgroundImage.BackImage.Images.ToList();
             int selected = BackgroundImage.BackImage.SelectedIndex;
             BackgroundImage.BackImage.Images.Clear();
             string file = Path.Combine(PublicFolders.GameBackFolder, UserFileName + ".png");
+            string second = Path.Combine(PublicFolders.GameBackFolder, UserFileName + "-2.png");
             File.Copy(Path.Combine(PublicFolders.DefaultGameBackFolder, "Default.png"), file);
+            File.Copy(file, second);
             Assert.True(BackgroundImage.BackImage.LoadImage(file));
             Settings.Default.SelectedBackgroundImage = "";
             try
@@ -319,16 +322,27 @@ namespace Kowaris_ex.Tests
                 Settings.Default.Reload();
                 Assert.Equal(UserFileName + ".png", Settings.Default.SelectedBackgroundImage);
 
+                // 後ろに足した二枚目を設定し、選択モードで前の一枚を選んでカーソルは二枚目に置く。
+                // オプションキーの確認に一度「いいえ」、もう一度で「はい」: 選んだ一枚が消え、二枚目は設定されたまま
+                Assert.True(BackgroundImage.BackImage.LoadImage(second));
+                scene = Keys(scene, Down, OK, Right, OK, OK, Option, Down, OK, Left, OK, Right, Option, OK, Option, Right, OK);
+                Assert.False(File.Exists(file));
+                scene = Keys(scene, Cancel);
+                Assert.IsType<DisplayMenuScene>(scene);
+                Settings.Default.Reload();
+                Assert.Equal(UserFileName + "-2.png", Settings.Default.SelectedBackgroundImage);
+
                 // 一覧を開き直し、メニューの「削除」に「はい」: 一覧が空になると表示設定に戻る
                 log = TestProgram.WithScreenLog(() => scene = Keys(scene, Down, OK, OK, Down, Down, Down, OK, Right, OK));
                 Assert.Contains("この背景イメージを削除しますか？", log);
                 Assert.IsType<DisplayMenuScene>(scene);
-                Assert.False(File.Exists(file));
+                Assert.False(File.Exists(second));
                 Assert.Equal("", Settings.Default.SelectedBackgroundImage);
             }
             finally
             {
-                BackgroundImage.BackImage.Images.RemoveAll(image => image.FilePath == file);
+                File.Delete(second);
+                BackgroundImage.BackImage.Images.RemoveAll(image => image.FilePath == file || image.FilePath == second);
                 BackgroundImage.BackImage.Images.AddRange(others);
                 BackgroundImage.BackImage.SelectedIndex = selected;
             }

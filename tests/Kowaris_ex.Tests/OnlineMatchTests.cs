@@ -78,7 +78,21 @@ namespace Kowaris_ex.Tests
             for (int i = 0; i < 1200 && !bobPlay.IsCompleted; i++) scene = Run(scene, 1);
 
             Assert.Equal("0", (await bobPlay).Id);
-            bob.CloseConnection();
+
+            // 相手役のゲームオーバーで勝った結果画面で相手役が抜けると、再戦は始まらず切断を伝える
+            Action restoreSave = KeepSaveFile();
+            try
+            {
+                bob.SendData("{\"I\":\"0\",\"F\":1,\"H\":[],\"JH\":[],\"JC\":[],\"G\":true}");
+                for (int i = 0; i < 600 && !(bool)Field(scene.GetType(), scene, "IsFinished"); i++) scene = Run(scene, 1);
+                bob.CloseConnection();
+                Assert.Contains("通信が切断されました", WithScreenLog(() => scene = Run(scene, 60)));
+                Assert.Equal(1, PlayData.Record.Data.Match.FreeMatchWinCount);
+            }
+            finally
+            {
+                restoreSave();
+            }
             FreeMatchManager.Logout();
         }
 

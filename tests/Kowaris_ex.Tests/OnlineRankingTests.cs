@@ -31,6 +31,7 @@ namespace Kowaris_ex.Tests
             Assert.False(result);
             Assert.Contains(typeof(UpdateChecker).Assembly.GetName().Version.ToString(), shown);
             Assert.Contains("99.0", shown);
+            Assert.Contains("お知らせ", shown);
         }
 
         [Fact]
@@ -126,7 +127,7 @@ namespace Kowaris_ex.Tests
         /// </summary>
         static (bool Result, string Shown) CheckUpdateAndCancel(string serverVersion)
         {
-            var service = new VersionService(serverVersion);
+            var service = new VersionService(serverVersion, "https://download.example/kowaris_ex/", "お知らせ");
             service.Start(57350);
             string shown = null;
             try

@@ -554,6 +554,8 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                         // 確認メニューがある背景設定が削除されているかどうか
                         // ！メニュー項目から削除しようとしていない
                         // そもそも設定されていなかった可能性があるため　確認しないと番号判定で申請動作が起こる
+                        // 設定中の背景イメージはファイル名で覚えておき、削除後に番号を合わせ直す
+                        string checkedFileName = CheckedIndex != -1 ? BackImages.Images[CheckedIndex].FileName : null;
                         if (IsAllDelete)
                         {
                             // 背景画像をなしに戻す
@@ -593,6 +595,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                             // 背景イメージの削除
                             BackImages.DeleteImageFile();
                         }
+                        CheckedIndex = BackImages.Images.FindIndex(image => image.FileName == checkedFileName);
 
                         // 背景イメージが空の場合はシーンを終了する
                         if(BackImages.ImageCount == 0)
@@ -655,6 +658,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                 if (IsSelectMode)
                 {
                     IsDeleteConf = true;
+                    IsSelectDelete = true;
 
                     // テキストを変更 かつ XXX画面を表示する
                     string text = "選択した背景イメージを削除しますか？";

@@ -621,6 +621,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 				if (IsSelectMode)
 				{
 					IsDeleteConf = true;
+					IsSelectDelete = true;
 					string message = $"選択したリプレイデータを削除しますか？";
 					YesNo.SetMessageText(message);
 					YesNo.IsYes = false;

@@ -581,7 +581,11 @@ namespace Kowaris_ex.Secenes
                 {
                     CheckKeyForGameover();
                 }
-                MatchTrans.ReceiveRematch(out bool ignored);
+                if (!MatchTrans.ReceiveRematch(out bool ignored))
+                {
+                    IsConnectable = false;
+                    return;
+                }
                 SetNameText();
                 DrawGameover();
                 WaitResponse();
@@ -1172,7 +1176,11 @@ namespace Kowaris_ex.Secenes
 
             // 勝敗を判定
             bool isWin;
-            if (Rule == MatchRule.LineRace) isWin = IsLeftWin; else if (IsTeamMatch)
+            if (Rule == MatchRule.LineRace)
+            {
+                isWin = IsLeftWin;
+            }
+            else if (IsTeamMatch)
             {
                 isWin = !LeftGame.IsGameover;
                 if (!isWin)

@@ -786,6 +786,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 				if (IsSelectMode)
 				{
 					IsDeleteConf = true;
+					IsSelectDelete = true;
 					string text =
 					"選択したBGMを削除しますか？";
 					YesNo.SetMessageText(text);
