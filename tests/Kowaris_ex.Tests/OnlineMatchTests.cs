@@ -1,6 +1,5 @@
 using DxLibDLL;
 using Kowaris_ex.Game;
-using Kowaris_ex.Game.BlockDesign;
 using Kowaris_ex.Game.MatchGame;
 using Kowaris_ex.KeyInput;
 using Kowaris_ex.OnlineMatch;
@@ -47,9 +46,7 @@ namespace Kowaris_ex.Tests
         [Fact]
         public async Task FreeMatchPairsTwoSearchingPlayersAndTheGameSendsItsPlayDataToTheOther()
         {
-            PlayData.Record.Data = new MainData();
-            BlockDesignTemplate.LoadBlockDesign();
-            BlockData.Init();
+            Start();
             var lobby = new FreeMatchLobbyScene();
             Assert.True(lobby.Enabled);
             BaseScene scene = Run(lobby, 30);
