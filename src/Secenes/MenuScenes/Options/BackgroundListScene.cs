@@ -558,20 +558,11 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                         string checkedFileName = CheckedIndex != -1 ? BackImages.Images[CheckedIndex].FileName : null;
                         if (IsAllDelete)
                         {
-                            // 背景画像をなしに戻す
-                            CheckedIndex = -1;
-
                             // すべての背景イメージを削除
                             BackImages.DeleteAllImageFiles();
                         }
                         else if (IsSelectDelete)
                         {
-                            // 選択されているイメージに背景を設定する場合、番号を戻す
-                            if (CheckedIndex != -1 && BackImages.Images[CheckedIndex].IsSelected)
-                            {
-                                CheckedIndex = -1;
-                            }
-
                             // 選択した背景イメージを削除
                             BackImages.DeleteSelectedImageFiles();
 
@@ -580,12 +571,6 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                         }
                         else
                         {
-                            // 背景イメージに設定されている画像を削除する場合、番号を戻す
-                            if (CheckedIndex == SelectedIndex)
-                            {
-                                CheckedIndex = -1;
-                            }
-
                             // メニュー項目で「削除」を有効にしていたら個別で背景イメージ削除
                             // ！BackImagesを使って現在設定されている項目番号を使って削除しても良いが
                             // オプション設定は保存するタイミングを一応置いているためここで一旦オプションクラスと項目番号を同じに合わせる処理を行う
