@@ -264,8 +264,10 @@ namespace Kowaris_ex
         /// </summary>
         public static void SetupKeyConfig()
         {
-            var info = Process.Start(Assembly.GetEntryAssembly().Location, "/k");
-            info.WaitForExit();
+            using (var info = Process.Start(Assembly.GetEntryAssembly().Location, "/k"))
+            {
+                info.WaitForExit();
+            }
 
             // 子プロセスとこのプロセスとで同じ Settings を参照するための処理
             Properties.Settings.Default.Reload();

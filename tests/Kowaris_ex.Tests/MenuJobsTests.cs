@@ -278,6 +278,16 @@ namespace Kowaris_ex.Tests
                 Assert.IsType<SoundMenuScene>(scene);
                 Assert.Equal(UserFileName + ".mp3", Settings.Default.SelectedBgm);
 
+                // 作成日時の無い 50 曲が先に並び、印の曲は 2 ページ目の先頭。名前順でソートすると 1 ページ目に移り、2 ページ目の印は消える
+                for (int i = 0; i < 50; i++)
+                    music.BackMusics.Add(new DxSound(Path.Combine(PublicFolders.GameBgmFolder, $"{UserFileName}z{i:D2}.mp3"), true));
+                scene = Keys(scene, Down, OK, Right);
+                Assert.True((bool)TestProgram.Field(typeof(BackMusicListScene), scene, "CheckIconVisible"));
+                scene = Keys(scene, Option, Down, Down, OK);
+                Assert.False((bool)TestProgram.Field(typeof(BackMusicListScene), scene, "CheckIconVisible"));
+                scene = Keys(scene, Cancel);
+                music.BackMusics.RemoveAll(sound => sound.FilePath != file);
+
                 // 一覧を開き直し、メニューの「削除」に「はい」
                 log = TestProgram.WithScreenLog(() => scene = Keys(scene, Down, OK, OK, Down, Down, Down, OK, Right, OK));
                 Assert.Contains("このBGMを削除しますか？", log);
@@ -289,7 +299,7 @@ namespace Kowaris_ex.Tests
             }
             finally
             {
-                music.BackMusics.RemoveAll(sound => sound.FilePath == file);
+                music.BackMusics.RemoveAll(sound => sound.FileName.StartsWith(UserFileName));
                 music.BackMusics.AddRange(others);
             }
         }

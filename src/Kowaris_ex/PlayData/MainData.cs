@@ -45,7 +45,7 @@ namespace Kowaris_ex.PlayData
     {
       get
       {
-        return (this.RecentStartup.Equals(DefaultDateTime)) ? @"-" : Record.Data.RecentStartup.ToString("yyyy/MM/dd HH:mm:ss");
+        return (this.RecentStartup.Equals(DefaultDateTime)) ? @"-" : this.RecentStartup.ToString("yyyy/MM/dd HH:mm:ss");
       }
     }
 

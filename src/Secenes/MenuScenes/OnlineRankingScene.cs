@@ -287,6 +287,8 @@ namespace Kowaris_ex.Secenes.MenuScenes
             }
 
             TopViewIndex = 0;
+            IsSlideNow = false;
+            SlideDistance = 0;
             SetSelectedData();
             DxImage TmpImage = SelectDataItemImage;
             SelectIconImage.Location = new Point(TmpImage.X + 15, TmpImage.Y + 8);

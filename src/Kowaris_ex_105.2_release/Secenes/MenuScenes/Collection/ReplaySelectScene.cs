@@ -290,6 +290,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 
 			SelectedIndex = 0;
 			TopViewIndex = 0;
+			//スクロール中でも止める
+			IsSlideNow = false;
+			SlideDistance = 0;
 			SetSelectedData();
 			SetDownScroll();
 
@@ -922,6 +925,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 			{
 				MessageBox.Show("リプレイデータの削除に失敗しました\n" + errorMes, Application.ProductName,
 					MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
 			}
 			DataFiles.RemoveAt(index);
 			ResetDataText();
@@ -938,7 +942,12 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 				if (file.IsSelected)
 				{
 					string errorMes;
-					file.DeleteFile(out errorMes);
+					if (!file.DeleteFile(out errorMes))
+					{
+						MessageBox.Show("リプレイデータの削除に失敗しました\n" + errorMes, Application.ProductName,
+							MessageBoxButtons.OK, MessageBoxIcon.Error);
+						removeList.Add(file);
+					}
 				}
 				else
 				{
@@ -956,13 +965,16 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 		/// </summary>
 		private void DeleteAllFiles()
 		{
-			DataFiles.ForEach((data) =>
+			DataFiles.RemoveAll((data) =>
 			{
 				string errorMes;
-				data.DeleteFile(out errorMes);
+				if (data.DeleteFile(out errorMes))
+					return true;
+				MessageBox.Show("リプレイデータの削除に失敗しました\n" + errorMes, Application.ProductName,
+					MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return false;
 			});
 
-			DataFiles.Clear();
 			ResetDataText();
 		}
 

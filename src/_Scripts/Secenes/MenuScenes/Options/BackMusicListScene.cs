@@ -439,6 +439,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 			//カーソル移動、スクロールも確認
 			SelectedIndex = 0;
 			TopViewIndex = 0;
+			//スクロール中でも止める
+			IsSlideNow = false;
+			SlideDistance = 0;
 			SetSelectedData();
 			SetDownScroll();
 			ScrollBar.Location = ScrollBarBack.Location;
@@ -1099,6 +1102,8 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 		private void ResetDataText()
 		{
 			int pageTopIndex = PageSelectedIndex * DataCount;
+			//チェック中のアイコンはこのページにある時だけ描画
+			CheckIconVisible = false;
 			for (int i = 0; i < DataCount; i++)
 			{
 				int num = pageTopIndex + i;
