@@ -7,8 +7,13 @@ namespace Kowaris_ex.DxUtility
     internal class DxImageF : DxDrawing
     {
         private int Handle;
+        private PointF Fraction;
 
-        public PointF LocationF { get; set; }
+        public PointF LocationF
+        {
+            get { return new PointF(X + Fraction.X, Y + Fraction.Y); }
+            set { Location = Point.Truncate(value); Fraction = new PointF(value.X - X, value.Y - Y); }
+        }
         public string FilePath { get; set; }
         public string FileName { get; private set; }
         public bool Enabled => Handle != -1;
@@ -48,6 +53,7 @@ namespace Kowaris_ex.DxUtility
                 Handle = Handle,
                 FilePath = FilePath,
                 FileName = FileName,
+                LocationF = LocationF,
                 Size = new Size(Width, Height),
             };
         }

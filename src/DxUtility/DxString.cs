@@ -146,6 +146,7 @@ namespace Kowaris_ex.DxUtility
                     return;
                 }
             }
+            DrawingString = src.Substring(0, src.Length - 1) + omitStr;
         }
 
         public static void Release()

@@ -447,6 +447,9 @@ namespace Kowaris_ex.Secenes {
 		}
 
 		public override void CloseScene() {
+			// 生成したミノ画像のDXハンドルをここで削除し、ファイナライザでは削除しない
+			DX.DeleteGraph(MinoImageHandle);
+			GC.SuppressFinalize(this);
 			// シーンの切り替わり判定が立っている
 			if (IsSceneChanging) {
 				// 次のシーンをメインメニューに設定する

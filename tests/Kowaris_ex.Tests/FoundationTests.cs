@@ -2,6 +2,8 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Kowaris_ex.DxUtility;
 using Kowaris_ex.Game;
 using Kowaris_ex.Game.BlockDesign;
 using Kowaris_ex.PlayData;
@@ -121,6 +123,38 @@ namespace Kowaris_ex.Tests
                 background.Images.Clear();
                 background.Images.AddRange(images);
                 background.SelectedIndex = selected;
+            }
+        }
+
+        [Fact]
+        public void AFloatImageDrawsWhereCenteringAndSlidingPutIt()
+        {
+            var image = new DxImageF(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PublicFolders.GameFolder, "Bomb.png"));
+            image.LocationF = new PointF(0.5f, 0.25f);
+            image.SetMiddleCenter();
+            Assert.Equal(new PointF((Program.WindowSize.Width - image.Width) / 2 + 0.5f, (Program.WindowSize.Height - image.Height) / 2 + 0.25f), image.LocationF);
+            image.BoundaryValue = 0;
+            image.SlideRightToLeft(Program.WindowSize.Width);
+            Assert.Equal(0.5f, image.LocationF.X);
+            image.Release();
+        }
+
+        [Fact]
+        public async Task MusicVolumeChangesWhileTracksLoadInTheBackground()
+        {
+            string file = Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PublicFolders.DefaultGameBgmFolder))[0];
+            var sounds = Enumerable.Range(0, 2000).Select(i => new DxSound(file, true)).ToArray();
+            Task loading = Task.Run(() => Array.ForEach(sounds, sound => sound.LoadAsync().Wait()));
+            try
+            {
+                while (!loading.IsCompleted)
+                    DxSound.BgmVolumeRatio = 50;
+            }
+            finally
+            {
+                await loading;
+                Array.ForEach(sounds, sound => sound.Release());
+                DxSound.LoadSetting();
             }
         }
     }

@@ -9,6 +9,7 @@ using Kowaris_ex.Secenes;
 using Kowaris_ex.Secenes.MenuScenes;
 using Kowaris_ex.Secenes.MenuScenes.Help;
 using Kowaris_ex.Secenes.MenuScenes.Help.HelpContent;
+using Kowaris_ex.Secenes.MenuScenes.OnlineMatch;
 using Xunit;
 using static Kowaris_ex.Tests.TestProgram;
 
@@ -77,6 +78,16 @@ namespace Kowaris_ex.Tests
             }
 
             Assert.Equal(19, replays);
+        }
+
+        [Fact]
+        public void TheMatchTutorialEndsInTheOnlineMenuAfterTheLastExSkillPage()
+        {
+            Settings.Default.PlayerName = "E1";
+            BaseScene scene = TestProgram.Run(new HelpExSkillScene(true), 40);
+            for (int page = 0; page < 22; page++)
+                scene = TestProgram.Press(scene, Right);
+            Assert.IsType<OnlineMatchMenuScene>(TestProgram.Run(scene, 60));
         }
 
         [Fact]

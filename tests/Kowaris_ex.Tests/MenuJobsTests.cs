@@ -247,6 +247,9 @@ namespace Kowaris_ex.Tests
             Assert.Equal(55, settings.SEVolume);
             music.Init();
             Assert.Equal(track, music.DefaultBackMusics[music.SingleBgm].FileName);
+            // 曲の決まる前の続きからの再生は何もしない
+            music.Play(false);
+            Assert.False(music.IsPlayingNow);
         }
 
         [Fact]

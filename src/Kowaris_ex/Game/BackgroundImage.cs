@@ -111,6 +111,7 @@ namespace Kowaris_ex.Game
         public void SetDefaultImage(string fileName)
         {
             string file = Path.Combine(PublicFolders.DefaultGameBackFolder, fileName + ".png");
+            SelectedDefaultImage?.Release();
             SelectedDefaultImage = File.Exists(file) ? new DxImage(file) : null;
         }
 

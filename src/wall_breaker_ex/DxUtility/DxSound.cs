@@ -20,7 +20,7 @@ namespace Kowaris_ex.DxUtility
         private DxSound() { }
         int Handle = -1;
 
-        readonly bool IsBgm;
+        bool IsBgm;
         private int _Volume = 255;
 
         private static int _BgmVolumeRatio = 100;
@@ -64,7 +64,10 @@ namespace Kowaris_ex.DxUtility
                 if (0 <= value && value <= 100)
                 {
                     _BgmVolumeRatio = value;
-                    BGMs.ForEach(bgm => DX.ChangeVolumeSoundMem((int)(bgm._Volume * 0.01f * value), bgm.Handle));
+                    lock (BGMs)
+                    {
+                        BGMs.ForEach(bgm => DX.ChangeVolumeSoundMem((int)(bgm._Volume * 0.01f * value), bgm.Handle));
+                    }
                 }
             }
         }
@@ -157,7 +160,10 @@ namespace Kowaris_ex.DxUtility
             LoadCompleted = true;
             if (Enabled)
             {
-                BGMs.Add(this);
+                lock (BGMs)
+                {
+                    BGMs.Add(this);
+                }
             }
         }
 
@@ -216,7 +222,7 @@ namespace Kowaris_ex.DxUtility
         /// <summary>
         /// 同じハンドルと音源を使うサウンドを作成
         /// </summary>
-        public DxSound Clone() => new DxSound() { Handle = Handle, FilePath = FilePath, FileName = FileName };
+        public DxSound Clone() => new DxSound() { Handle = Handle, FilePath = FilePath, FileName = FileName, IsBgm = IsBgm };
 
         /// <summary>
         /// サウンドを解放
@@ -230,7 +236,10 @@ namespace Kowaris_ex.DxUtility
                 Handle = -1;
                 if (IsBgm)
                 {
-                    BGMs.Remove(this);
+                    lock (BGMs)
+                    {
+                        BGMs.Remove(this);
+                    }
                 }
                 else
                 {

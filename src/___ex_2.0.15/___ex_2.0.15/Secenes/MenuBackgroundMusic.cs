@@ -6,8 +6,9 @@ namespace Kowaris_ex.Secenes
     class MenuBackgroundMusic
     {
         private static DxSound MenuBgm { get => DxResources.MenuBgm; }
+        private static Task Playing = Task.CompletedTask;
 
-        public static Task Play() => Task.Run(() =>
+        public static Task Play() => Playing = Task.Run(() =>
         {
             if (MenuBgm.IsPlaying) return;
             MenuBgm.Load();
@@ -17,6 +18,7 @@ namespace Kowaris_ex.Secenes
 
         public static void Stop()
         {
+            Playing.Wait();
             MenuBgm.Stop();
             MenuBgm.Release();
         }

@@ -246,12 +246,12 @@ namespace Kowaris_ex.Game
                     PlayingNow = SelectedBackMusics[SingleBgm];
                 }
             }
-            if (!NowLoading && PlayingNow.LoadCompleted == false)
+            if (!NowLoading && PlayingNow?.LoadCompleted == false)
             {
                 NowLoading = true;
                 PlayingNow.LoadAsync();
             }
-            if (PlayingNow.LoadCompleted == true)
+            if (PlayingNow?.LoadCompleted == true)
             {
                 NowLoading = false;
                 if (SingleBgm == -1 && 1 < MusicCount)

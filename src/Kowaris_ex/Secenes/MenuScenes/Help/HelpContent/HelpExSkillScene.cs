@@ -175,6 +175,18 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent
         public override void CloseScene()
         {
             MatchExSkillImage1.Release();
+            MatchExSkillImage2.Release();
+            MatchExSkillImage3.Release();
+            MatchExSkillAccelerationImage1.Release();
+            MatchExSkillBombSetImage1.Release();
+            MatchExSkillBombSetImage2.Release();
+            MatchExSkillBombSetImage3.Release();
+            MatchExSkillComboBoostImage1.Release();
+            MatchExSkillComboBoostImage2.Release();
+            MatchExSkillRefreshImage1.Release();
+            MatchExSkillGiganticImage1.Release();
+            MatchExSkillGiganticImage2.Release();
+            MatchExSkillInvisibleImage1.Release();
             if (IsTutorial)
             {
                 if (IsCancel)
@@ -183,12 +195,12 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent
                 }
                 else
                 {
-                    NextScene = new HelpMatchAttackScene(true);
+                    NextScene = new OnlineMatch.OnlineMatchMenuScene();
                 }
             }
             else
             {
-                NextScene = new HelpMatchMenuScene(0);
+                NextScene = new HelpMatchMenuScene(4);
             }
         }
     }

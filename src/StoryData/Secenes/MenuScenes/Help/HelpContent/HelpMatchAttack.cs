@@ -43,6 +43,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent
 
         public override void CloseScene()
         {
+            MatchAttackImage1.Release();
+            MatchAttackImage2.Release();
+
             if (IsTutorial)
             {
                 if (IsCancel)
