@@ -71,6 +71,7 @@ namespace Kowaris_ex.Tests
         public void EndlessLineMarathonEndsOnceTheMinosOutrunTheClearedLines()
         {
             BaseScene scene = Run(Press(Run(new EndlessMenuScene(1), 30), OK), 300);
+            Assert.Equal(3L, Field(typeof(GameScene), scene, "EndlessMinoLimit"));
             // 下のメタルラインの穴は乱数なので、ミノが穴を埋めてラインが消えることもある。終わるまで落とし続ける
             string log = "";
             for (int i = 0; i < 30 && !log.Contains("FINISH!"); i++)
@@ -120,6 +121,18 @@ namespace Kowaris_ex.Tests
             Assert.Equal(4, Record.Data.Training.SpeedLines);
             Assert.Equal(4, Record.Data.TotalRecord.Lines);
             Assert.Equal(MinoType.I, Assert.Single(Record.Data.TotalRecord.AppearedMinos));
+        }
+
+        [Fact]
+        public void TrainingWithPentominosOrHexominosTellsThatOnlyThePlayTimeIsRecorded()
+        {
+            var settings = new TrainingSettings();
+            foreach (var mino in new[] { settings.PentoMino, settings.HexoMino })
+            {
+                mino.ValueBool = true;
+                Assert.Contains("プレイ時間以外の記録は付きません", WithScreenLog(() => Press(Run(new TrainingMenuScene(settings), 30), Up)));
+                mino.ValueBool = false;
+            }
         }
 
         [Fact]

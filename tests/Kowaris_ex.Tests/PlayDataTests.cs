@@ -143,6 +143,10 @@ namespace Kowaris_ex.Tests
             for (int i = 0; i < 100 && !(bool)Field(scene.GetType(), scene, "IsFinished"); i++)
                 scene = Run(scene, 60);
             Assert.Equal(board, Board(scene));
+
+            // 終わりのメニューの「もう一度リプレイ」では、エンドレスの残りのミノ数も初めに戻る
+            scene = Run(Run(Run(scene, 60), 1, DX.KEY_INPUT_RETURN), 1);
+            Assert.Equal(3L, Field(typeof(ReplayScene), scene, "EndlessMinoLimit"));
         }
 
         [Fact]

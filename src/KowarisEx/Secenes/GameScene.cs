@@ -527,7 +527,7 @@ namespace Kowaris_ex.Secenes
             EndlessTimeLimit = TimeLimitSpan.TotalMilliseconds;
             EndlessLineCount = 0L;
             EndlessMinoCount = 0L;
-            EndlessMinoLimit = 2L;
+            EndlessMinoLimit = DefaultEndlessMinoLimit;
             GameoverFilterRect.Alpha = GameoverFilterRect.MinAlpha;
             IsGameoverControlable = false;
         }
@@ -731,7 +731,7 @@ namespace Kowaris_ex.Secenes
             TimerValueText.SetCenter(TimerValueText.Y);
             TimerValueText.Draw();
 
-            if (IsPausing || Game.IsGameover && IsFinished)
+            if (IsPausing || Game.IsGameover || IsFinished)
                 return;
 
             int blinkIntervalAlpha = IsPauseFadeIn ? 4 : -4;

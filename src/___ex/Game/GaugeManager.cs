@@ -44,7 +44,7 @@ namespace Kowaris_ex.Game
 
             if (delimiterCount > 1)
             {
-                float semant = GaugeImage.Height / delimiterCount;
+                float semant = (float)GaugeImage.Height / delimiterCount;
                 GaugeScaleRect = new DxRectangleF[delimiterCount - 1];
 
                 for (int i = 0; i < GaugeScaleRect.Length; i++)

@@ -294,6 +294,10 @@ namespace Kowaris_ex.Secenes
             ViewScoreValue = 0;
             ScoreValueText.DrawingString = ViewScoreValue.ToString();
             ScoreValueText.SetCenter(ScoreValueText.Y);
+            EndlessTimeLimit = TimeLimitSpan.TotalMilliseconds;
+            EndlessLineCount = 0L;
+            EndlessMinoCount = 0L;
+            EndlessMinoLimit = DefaultEndlessMinoLimit;
 
             FinishFilterRect.Alpha = FinishFilterRect.MinAlpha;
             IsFinishControlable = false;

@@ -816,7 +816,7 @@ namespace Kowaris_ex.Game
                        MaxLandingShiftCount <= LandingShiftCount)
                     {
                         LandingCount = 0;
-                        LandingShiftCount = AllColumnCount;
+                        LandingShiftCount = 0;
 
                         FixControlMino();
 

@@ -183,11 +183,12 @@ namespace Kowaris_ex.Game
             foreach (var block in Blocks)
             {
                 var outer = block.Location;
+                var outerAlpha = block.Alpha;
                 var gLoc = GhostLocation;
                 block.Location = new PointF(gLoc.X + outer.X - axPoint.X, gLoc.Y + outer.Y - axPoint.Y);
                 block.Alpha = alpha;
                 block.Draw();
-                block.Alpha = 255;
+                block.Alpha = outerAlpha;
                 block.Location = outer;
             }
         }

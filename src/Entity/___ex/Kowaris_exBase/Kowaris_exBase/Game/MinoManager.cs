@@ -602,7 +602,7 @@ namespace Kowaris_ex.Game
             count = 0;
             foreach (var mino in nextMinos)
             {
-                if (count < NextTransparentShowingCount)
+                if (mino != null && count < NextTransparentShowingCount)
                 {
                     int alpha = mino.Alpha;
                     mino.Alpha = alpha / 2;

@@ -85,7 +85,8 @@ namespace Kowaris_ex.Game
                    BlockHP.IsDefaultValue && BlockDamageEnabled.IsDefaultValue && BlockDisconnectParcentage.IsDefaultValue && 
                    BlockCrushEnabled.IsDefaultValue && LineIncludeEnabled.IsDefaultValue && EnabledColorLine.IsDefaultValue &&
                    MinoI.IsDefaultValue && MinoO.IsDefaultValue && MinoL.IsDefaultValue && MinoJ.IsDefaultValue && 
-                   MinoS.IsDefaultValue && MinoZ.IsDefaultValue && MinoT.IsDefaultValue && RareMino.IsDefaultValue;
+                   MinoS.IsDefaultValue && MinoZ.IsDefaultValue && MinoT.IsDefaultValue && PentoMino.IsDefaultValue &&
+                   HexoMino.IsDefaultValue && RareMino.IsDefaultValue;
         }
 
         public bool CheckValid(out string errMsg)

@@ -265,6 +265,10 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent
             ViewScoreValue = 0;
             ScoreValueText.DrawingString = ViewScoreValue.ToString();
             ScoreValueText.SetCenter(ScoreValueText.Y);
+            EndlessTimeLimit = TimeLimitSpan.TotalMilliseconds;
+            EndlessLineCount = 0L;
+            EndlessMinoCount = 0L;
+            EndlessMinoLimit = DefaultEndlessMinoLimit;
         }
 
         protected override void DrawWait()
