@@ -85,7 +85,7 @@ namespace Kowaris_ex.Game.MatchGame
             if (IsTeamMatch)
             {
                 long lineCount = 0;
-                if (targetGame == LeftGame) lineCount += targetGame.TotalLineCount + (targetGame.IsGameover ? 0 : targetGame.NowGameData.Lines);
+                if (targetGame.Team == LeftGame.Team) lineCount += LeftGame.TotalLineCount + (LeftGame.IsGameover ? 0 : LeftGame.NowGameData.Lines);
 
                 foreach (var pair in RightGameDictionary)
                 {
@@ -385,7 +385,7 @@ namespace Kowaris_ex.Game.MatchGame
             int maxFrameCount = 1 < RightGameDictionary.Count ? MultiMaxFrameCount : SingleMaxFrameCount;
 
             // 送信条件：一定フレーム数スキップした、またはバックアップと違う
-            if (SkipFrameCount == maxFrameCount || currentFrameData.HasUpdate(BeforeFrameData))
+            if (maxFrameCount <= SkipFrameCount || currentFrameData.HasUpdate(BeforeFrameData))
             {
                 SkipFrameCount = 0;
                 BeforeFrameData = currentFrameData;

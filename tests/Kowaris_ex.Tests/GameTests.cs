@@ -183,6 +183,28 @@ namespace Kowaris_ex.Tests
         }
 
         [Fact]
+        public void JammingOverTenLinesComesInTensAndTheRestFollows()
+        {
+            var game = NewGame();
+            game.JammingMng.JammingScore += 1500;
+            for (int column = 0; column < 8; column++)
+            {
+                Drop(game, true, column - 4);
+            }
+
+            Assert.Equal(0, game.JammingMng.JammingScore);
+        }
+
+        [Fact]
+        public void JammingGrowsWithTheTimeElapsedAfterTheFirstMinute()
+        {
+            var jamming = NewGame().JammingMng;
+            long[] scores = new long[] { 3601, 5400, 7199, 7201 }.Select(frame => jamming.CalcJammingScore(9, 0, 0, false, frame)).ToArray();
+
+            Assert.Equal(scores.OrderBy(score => score), scores);
+        }
+
+        [Fact]
         public void APieceDoesNotMoveOrTurnIntoBlocksAndOnlyWhatItDidIsRecorded()
         {
             var game = NewGame();

@@ -158,6 +158,74 @@ namespace Kowaris_ex.Tests
             RoomMatchManager.Logout();
         }
 
+        [Fact]
+        public void InATeamLineRaceATeammateShowsTheLinesOfTheWholeTeam()
+        {
+            var (scene, bobGame, carol, carolId) = StartTeamMatch(MatchRule.LineRace);
+            // 相手チームの Carol のゲームオーバーで減った 10 ラインを、自分と Bob のチームが半分ずつもらう
+            carol.SendData($"{{\"I\":\"{carolId}\",\"F\":1,\"H\":[],\"JH\":[],\"JC\":[],\"ML\":10}}");
+            for (int i = 0; i < 600 && bobGame.GameFrame.LineCountText != "5"; i++) scene = Run(scene, 1);
+
+            Assert.Equal("5", bobGame.GameFrame.LineCountText);
+            RoomMatchManager.Logout();
+        }
+
+        [Fact]
+        public void AToppedOutPlayerWhoseTeammateOutlastsTheOtherTeamSeesTheTeamWin()
+        {
+            var (scene, _, carol, carolId) = StartTeamMatch(MatchRule.Battle);
+            var left = (GameManager)Field(typeof(OnlineMatchGameScene), scene, "LeftGame");
+            for (int i = 0; i < 100 && !left.IsGameover; i++) scene = Run(Press(scene, KeyManager.HardDrop.Code), 30);
+
+            Action restoreSave = KeepSaveFile();
+            try
+            {
+                carol.SendData($"{{\"I\":\"{carolId}\",\"F\":1,\"H\":[],\"JH\":[],\"JC\":[],\"G\":true}}");
+                string log = WithScreenLog(() => scene = Run(scene, 300));
+                Assert.Contains("Your Team Wins!", log);
+            }
+            finally
+            {
+                restoreSave();
+            }
+            RoomMatchManager.Logout();
+        }
+
+        /// <summary>
+        /// 自分と Bob（赤）対 Carol（青）のチーム戦のルームで rule の対戦を始め、操作できるまで進める。
+        /// 相手役は届いた初期データを自分の ID にして返し、あとは読み捨てる。
+        /// </summary>
+        private static (BaseScene Scene, GameManager BobGame, MatchConnector Carol, string CarolId) StartTeamMatch(MatchRule rule)
+        {
+            Start();
+            Assert.True(RoomMatchManager.CreateRoom());
+            var members = new[] { "Bob", "Carol" }.Select(name =>
+            {
+                var connector = MatchConnector.Connect(57353);
+                connector.SendData($"Enter {RoomMatchManager.RoomId} {name}");
+                return (Connector: connector, Id: (string)JObject.Parse(connector.ReceiveDataWait())["Id"]);
+            }).ToArray();
+            Array.ForEach(members, member => member.Connector.SendData("Ready True"));
+            RoomMatchManager.SendMatchOk(true);
+            WaitFor(() => members.All(member => RoomMatchManager.PairsData.TryGetValue(member.Id, out var data) && data.IsMatchOk));
+            foreach (var member in members)
+            {
+                Task.Run(() =>
+                {
+                    var init = JObject.Parse(SkipRoomStates(member.Connector));
+                    init["I"] = member.Id;
+                    member.Connector.SendData(init.ToString(Formatting.None));
+                    while (WaitLine(member.Connector) != null) { }
+                });
+            }
+
+            var own = new BattleInitializeData { Id = RoomMatchManager.Id, Rule = rule, Line = 50, IsTeamMatch = true, Team = TeamColor.Red, Handicap = new HandicapSettings() };
+            var scene = Run(new OnlineMatchGameScene(RoomMatchManager.Connector, own, members.Select((member, i) =>
+                new BattleInitializeData { Id = member.Id, Name = member.Id, Team = (TeamColor)i, Handicap = new HandicapSettings() }).ToArray()), 200);
+            var games = ((OnlineMatchTransmissionManager)Field(typeof(OnlineMatchGameScene), scene, "MatchTrans")).RightGames;
+            return (scene, games.Single(game => game.PlayerId == members[0].Id), members[1].Connector, members[1].Id);
+        }
+
         private static void WaitFor(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();

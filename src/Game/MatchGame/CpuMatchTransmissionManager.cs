@@ -690,7 +690,7 @@ namespace Kowaris_ex.Game.MatchGame
                                     {
                                         freeDamageIndex = minoPoolLocation.X;
                                     }
-                                    else if (freeDamageIndex < metalHole.X - 1 && metalHole.X + 1 < freeDamageIndex)
+                                    else if (freeDamageIndex < metalHole.X - 1 || metalHole.X + 1 < freeDamageIndex)
                                     {
                                         if (minoPoolLocation.X == underMetalHole.X)
                                         {

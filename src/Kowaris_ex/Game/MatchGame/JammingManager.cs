@@ -393,7 +393,7 @@ namespace Kowaris_ex.Game.MatchGame
                     }
                     else
                     {
-                        rate += (recoverTime - frame) * 5 * recover;
+                        rate += (frame - recoverTime + 3600) * 5 * recover;
                         break;
                     }
 
@@ -499,11 +499,11 @@ namespace Kowaris_ex.Game.MatchGame
             // 10行を超える分は次回に持ち越す
             if (1000 < JammingScore)
             {
+                JammingScore -= 1000;
                 GraceCount = 0;
                 GraceTimeLimitFrame = 0;
                 ChaseCount = 0;
 
-                JammingScore -= 1000;
                 return 10;
             }
             else

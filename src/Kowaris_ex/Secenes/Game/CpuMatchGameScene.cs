@@ -424,7 +424,8 @@ namespace Kowaris_ex.Secenes
 									sendLine = LeftLineCount + NowGameData.Lines;
 								LeftLineCount += LeftGame.NowGameData.Lines - sendLine;
 								RightLineCount += sendLine;
-								Record.Data.TotalRecord.UpdateRecord(NowGameData);
+								if (!IsWatchingMode && MatchRuleSetting.GetMode() != MatchMode.Casual)
+									Record.Data.TotalRecord.UpdateRecord(NowGameData);
 								LeftGame.MinusPointText = $"-{sendLine}pt←";
 								LeftGame.PlusPointText = $"→+{sendLine}pt";
 								LoseSound.Play();
@@ -439,7 +440,7 @@ namespace Kowaris_ex.Secenes
 						if (!RightGame.IsGameover)
 						{
 							MatchTrans.Update();
-							if (RightGame.IsGameover)
+							if (RightGame.IsGameover && MatchRuleSetting.GetRule() == MatchRule.LineRace)
 							{
 								long sendLine = MatchRuleSetting.Line.ValueInt / 10;
 								if (RightLineCount + RightGame.NowGameData.Lines < sendLine)

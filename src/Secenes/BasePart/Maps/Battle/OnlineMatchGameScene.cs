@@ -523,9 +523,9 @@ namespace Kowaris_ex.Secenes
             {
                 IsConnectable = false;
                 FailureSound.Play();
-                if (0 < ReceivingWaitCount)
+                if (0 < ReceivingWaitCount || IsConnectionError)
                 {
-                    // 待機中に受け取りが続かなかった場合
+                    // 待機中に受け取りが続かなかった場合と通信エラーの場合
                     if (IsConnectionError)
                     {
                         Ok.SetMessageText("通信エラーが発生しました");
@@ -621,7 +621,10 @@ namespace Kowaris_ex.Secenes
                             LeftGame.UpdateData();
                             if (LeftGame.IsGameover && Rule == MatchRule.LineRace)
                             {
-                                Record.Data.TotalRecord.UpdateRecord(NowGameData);
+                                if (Mode != MatchMode.Casual)
+                                {
+                                    Record.Data.TotalRecord.UpdateRecord(NowGameData);
+                                }
                                 LeftGame.MinusLineCount = Line / 10;
                                 if (LeftGame.TotalLineCount + NowGameData.Lines < LeftGame.MinusLineCount)
                                 {
@@ -640,7 +643,7 @@ namespace Kowaris_ex.Secenes
                         }
                         if (!MatchTrans.UpdateOpponentPlayData(out bool isConnectionError))
                         { // 通信切断処理
-                            IsConnectable = false;
+                            Connector.CloseConnection();
                             IsConnectionError = isConnectionError;
                             return;
                         }
@@ -1185,7 +1188,7 @@ namespace Kowaris_ex.Secenes
                 isWin = !LeftGame.IsGameover;
                 if (!isWin)
                 {
-                    var qualifier = RightGames.FirstOrDefault(game => !game.IsGameover);
+                    var qualifier = RightGames.FirstOrDefault(game => !game.IsGameover && !game.IsFinishedReceived);
                     if (qualifier != null)
                     {
                         isWin = qualifier.Team == LeftGame.Team;
@@ -1196,6 +1199,7 @@ namespace Kowaris_ex.Secenes
             {
                 isWin = !LeftGame.IsGameover;
             }
+            IsLeftWin = isWin;
 
             // 連勝記録を更新
             if (isWin)
