@@ -157,7 +157,7 @@ namespace Kowaris_ex.Game
         private int WaitRevivalFrame;
         private readonly DxString RevivalReadyText = new DxString("Ready?", DxStringSize.VeryLarge);
         private readonly DxString RevivalCountText = new DxString(DxStringSize.VeryLarge);
-        private readonly DxSound RecivalCountSound = DxResources.ComboSound1.Clone();
+        private readonly DxSound RevivalCountSound = DxResources.ComboSound1.Clone();
         private readonly DxString MinusPointTextImage = new DxString(DxStringSize.VeryLarge);
         private readonly DxString PlusPointTextImage = new DxString(DxStringSize.VeryLarge);
 
@@ -182,7 +182,7 @@ namespace Kowaris_ex.Game
         }
 
         private const float GravityAcceleration = 0.6f;
-        private const float BaseAccelatarion = 0.25f;
+        private const float BaseAcceleration = 0.25f;
         private float VolumeRate = 1f;
         private bool EnabledAddingMetal = true;
         private long HardDropInterval = 10;
@@ -343,7 +343,7 @@ namespace Kowaris_ex.Game
             FallJammingBlockSound.Volume = (int)(FallJammingBlockSound.Volume * rate);
             LineSound.SetSoundVolumeRate(rate);
             ComboMng.SetSoundVolumeRate(rate);
-            RecivalCountSound.Volume = (int)(RecivalCountSound.Volume * rate);
+            RevivalCountSound.Volume = (int)(RevivalCountSound.Volume * rate);
         }
         public void ResetData()
         {
@@ -604,7 +604,7 @@ namespace Kowaris_ex.Game
         public void DropGravityCancel
             ()
         {
-            MinoMng.Acceleration = BaseAccelatarion * FallingSpeed;
+            MinoMng.Acceleration = BaseAcceleration * FallingSpeed;
             IsMinoDamage = false;
         }
 
@@ -856,7 +856,7 @@ namespace Kowaris_ex.Game
                 return true;
 
             if (waitTime % RevivalStartFrame == 0)
-                RecivalCountSound.Play();
+                RevivalCountSound.Play();
             return false;
         }
 
