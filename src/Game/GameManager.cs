@@ -570,7 +570,7 @@ namespace Kowaris_ex.Game
             if (IsMinoDamage)
             {
                 HasGhostUpdate = true;
-                ControlMino.DrappingStart = ControlMino.Location.Y;
+                ControlMino.DroppingStart = ControlMino.Location.Y;
                 AddReplayCode(canShift ? ControlCode.HardDrop : ControlCode.QuickHardDrop);
             }
             else
@@ -594,7 +594,7 @@ namespace Kowaris_ex.Game
                 HasGhostUpdate = true;
             else
             {
-                ControlMino.DrappingStart = ControlMino.Location.Y;
+                ControlMino.DroppingStart = ControlMino.Location.Y;
                 IsMinoDamage = true;
                 MinoMoveSound.Play();
             }
@@ -952,7 +952,7 @@ namespace Kowaris_ex.Game
         {
             int damage = ControlMino.Blocks.Count(block => !block.IsNone);
 
-            float dropDist = ControlMino.Location.Y - ControlMino.DrappingStart;
+            float dropDist = ControlMino.Location.Y - ControlMino.DroppingStart;
             int inviCount = 0;
             int indexX = (int)((ControlMino.Location.X - BlocksOrigin.X) / BlockData.BlockSize.Width);
             int indexY = (int)((ControlMino.Location.Y - BlocksOrigin.Y) / BlockData.BlockSize.Height);

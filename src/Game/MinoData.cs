@@ -65,7 +65,7 @@ namespace Kowaris_ex.Game
         /// </summary>
         public Point[] PoolPlacement { get; private set; }
 
-        public float DrappingStart { get; set; }
+        public float DroppingStart { get; set; }
 
         /// <summary>
         /// 透明度
