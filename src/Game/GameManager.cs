@@ -651,7 +651,7 @@ namespace Kowaris_ex.Game
             int shift = 0;
             while (true)
             {
-                if (CheckMinoForRightWall(false))
+                if (CheckMinoForWall(false))
                     break;
 
                 ControlMino.Location = new PointF(ControlMino.Location.X + BlockData.BlockSize.Width, ControlMino.Location.Y);
@@ -661,7 +661,7 @@ namespace Kowaris_ex.Game
             {
                 while (true)
                 {
-                    if (CheckMinoForRightWall(true))
+                    if (CheckMinoForWall(true))
                         break;
 
                     ControlMino.Location = new PointF(ControlMino.Location.X - BlockData.BlockSize.Width, ControlMino.Location.Y);
@@ -688,7 +688,7 @@ namespace Kowaris_ex.Game
             }
         }
 
-        private bool CheckMinoForRightWall(bool isRight)
+        private bool CheckMinoForWall(bool isRight)
         {
             float indexX = (ControlMino.Location.X - BlocksOrigin.X) / BlockData.BlockSize.Width;
             float indexY = (ControlMino.Location.Y - BlocksOrigin.Y) / BlockData.BlockSize.Height;
