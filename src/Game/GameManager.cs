@@ -953,11 +953,11 @@ namespace Kowaris_ex.Game
             int damage = ControlMino.Blocks.Count(block => !block.IsNone);
 
             float dropDist = ControlMino.Location.Y - ControlMino.DroppingStart;
-            int inviCount = 0;
+            int contactCount = 0;
             int indexX = (int)((ControlMino.Location.X - BlocksOrigin.X) / BlockData.BlockSize.Width);
             int indexY = (int)((ControlMino.Location.Y - BlocksOrigin.Y) / BlockData.BlockSize.Height);
 
-            var invisibleBlocks = new List<BlockData>();
+            var contactBlocks = new List<BlockData>();
             List<Point> places = new List<Point>();
             int noneCount = 0;
             for (int i = 0; i < ControlMino.PoolPlacement.Length; i++)
@@ -971,17 +971,17 @@ namespace Kowaris_ex.Game
                 int y = indexY + ControlMino.PoolPlacement[i].Y + 1;
                 if (Blocks.Count <= y || !Blocks[y][x].IsNone)
                 {
-                    inviCount++;
-                    invisibleBlocks.Add(ControlMino.Blocks[i]);
+                    contactCount++;
+                    contactBlocks.Add(ControlMino.Blocks[i]);
                     places.Add(new Point(x, y));
                 }
             }
-            int damageValue = (int)(damage * dropDist / inviCount);
+            int damageValue = (int)(damage * dropDist / contactCount);
 
-            foreach (var invBlock in invisibleBlocks)
+            foreach (var contactBlock in contactBlocks)
             {
-                invBlock.DecreaseHP(damageValue);
-                if (invBlock.IsNone)
+                contactBlock.DecreaseHP(damageValue);
+                if (contactBlock.IsNone)
                 {
                     NowGameData.CrushBlock++;
                     noneCount++;
