@@ -942,8 +942,7 @@ namespace Kowaris_ex.Game
                 }
             }
 
-            int yIndex = IndexToLocationY(beforeY);
-            ControlMino.GhostLocation = new PointF(ControlMino.Location.X, yIndex);
+            ControlMino.GhostLocation = new PointF(ControlMino.Location.X, IndexToLocationY(beforeY));
 
             HasGhostUpdate = false;
         }
