@@ -1872,10 +1872,8 @@ namespace Kowaris_ex.Game
 
             foreach (Point location in FixedBlockLocations)
             {
-                var blockImage = Blocks[location.Y][location.X];
-                var location2 = blockImage.Location;
-                var area = new Rectangle(new Point((int)location2.X, (int)location2.Y), BlockData.BlockSize);
-                ExplosionImage.DrawingArea = area;
+                var blockLocation = Blocks[location.Y][location.X].Location;
+                ExplosionImage.DrawingArea = new Rectangle(new Point((int)blockLocation.X, (int)blockLocation.Y), BlockData.BlockSize);
                 ExplosionImage.SetMiddleCenter();
                 ExplosionImage.DrawAlpha();
             }
