@@ -1528,15 +1528,15 @@ namespace Kowaris_ex.Game
                         block.Layer = block.IsNone ? BlockLayer.None : BlockLayer.Floating;
                 }
 
-                BlockData[] checkLayerLayer = isExistsFall ?
+                BlockData[] checkLayerLine = isExistsFall ?
                     Blocks[startIndex] :
                     Blocks[Blocks.Count - 1];
                 int startBlockY = isExistsFall ?
                     bottomTerminalIndex :
                     Blocks.Count - 2;
-                for (int x = 0; x < checkLayerLayer.Length; x++)
+                for (int x = 0; x < checkLayerLine.Length; x++)
                 {
-                    if (checkLayerLayer[x].Layer == BlockLayer.Fixed)
+                    if (checkLayerLine[x].Layer == BlockLayer.Fixed)
                         CheckFixedLayer(x, startBlockY);
                 }
 
