@@ -1750,7 +1750,7 @@ namespace Kowaris_ex.Game
 
         private int GetTopBlockPosition()
         {
-            float minUnderY = BlockPoolOrigin.Y + BlockData.BlockSize.Height * 20;
+            float minUnderY = BlockPoolOrigin.Y + BlockData.BlockSize.Height * PoolHight;
             foreach (BlockData[] lineBlocks in Blocks)
                 foreach (BlockData block in lineBlocks)
                     if (!block.IsNone)
