@@ -255,7 +255,7 @@ namespace Kowaris_ex.Game
             LineEffectRect.SizeF = new SizeF(lineSize.Width - 10, lineSize.Height - 10);
             LineEffectRect.Blend = 255;
             LineEffectRect.LocationF = new Point(5, 5);
-            LineEffectHandle = MakeScreen((int)lineSize.Width, (int)lineSize.Height, 1);
+            LineEffectHandle = MakeScreen((int)lineSize.Width, (int)lineSize.Height, TRUE);
 
             JammingMng = new JammingManager(BlockPoolOrigin);
 
