@@ -1182,7 +1182,7 @@ namespace Kowaris_ex.Game
         private void SetExplosion()
         {
             ExplosionFrame++;
-            if (ExplosionFrame != WholePoolHight)
+            if (ExplosionFrame != 30)
                 return;
 
             foreach (var location in FixedBlockLocations)
@@ -1368,7 +1368,7 @@ namespace Kowaris_ex.Game
 
         private void UpdateComboData()
         {
-            if (AllColumnCount <= ComboCount)
+            if (10 <= ComboCount)
             {
                 ++NowGameData.Combo10Count;
                 if (NowGameData.FewMinoCombos == -1) NowGameData.FewMinoCombos = NowGameData.TotalMino;
@@ -1389,11 +1389,11 @@ namespace Kowaris_ex.Game
             if (CompletedLineIndices.Length != 0)
                 if (IsLineBlendAdd)
                 {
-                    LineBlend += WholePoolHight * ChainSpeed;
+                    LineBlend += 30 * ChainSpeed;
                     IsLineBlendAdd = LineBlend < 255;
                 }
                 else
-                    LineBlend -= WholePoolHight * ChainSpeed;
+                    LineBlend -= 30 * ChainSpeed;
 
             if (LineAlpha <= 0)
             {
@@ -1852,7 +1852,7 @@ namespace Kowaris_ex.Game
                 return;
 
             int alpha = ExplosionImage.Alpha;
-            if (ExplosionFrame < WholePoolHight)
+            if (ExplosionFrame < 30)
             {
                 alpha += 15;
                 if (255 < alpha)
