@@ -504,8 +504,8 @@ namespace Kowaris_ex.Game
             bool isMinoSlot = MinoHistory.Count % 2 == 1;
 
             bool hasTetromino = 0 < EnabledMinoTypes.Count;
-            bool has4x4 = Pentomino;
-            bool has3x6 = Hexomino;
+            bool hasPentomino = Pentomino;
+            bool hasHexomino = Hexomino;
 
             if (hasTetromino)
             {
@@ -514,7 +514,7 @@ namespace Kowaris_ex.Game
                     return GetTetromino();
                 }
 
-                if (has4x4 && has3x6)
+                if (hasPentomino && hasHexomino)
                 {
                     if ((MinoHistory.Count + 2) % 4 == 0)
                     {
@@ -525,11 +525,11 @@ namespace Kowaris_ex.Game
                         return GetHexomino();
                     }
                 }
-                else if (has4x4)
+                else if (hasPentomino)
                 {
                     return GetPentomino();
                 }
-                else if (has3x6)
+                else if (hasHexomino)
                 {
                     return GetHexomino();
                 }
@@ -540,7 +540,7 @@ namespace Kowaris_ex.Game
             }
             else
             {
-                if (has4x4 && has3x6)
+                if (hasPentomino && hasHexomino)
                 {
                     if (isMinoSlot)
                     {
@@ -551,7 +551,7 @@ namespace Kowaris_ex.Game
                         return GetHexomino();
                     }
                 }
-                else if (has4x4)
+                else if (hasPentomino)
                 {
                     return GetPentomino();
                 }
