@@ -123,12 +123,12 @@ namespace Kowaris_ex.Game
         public void RotateLeft()
         {
             // 見た目の回転
-            var outer = AxisBlock.Location;
+            var axis = AxisBlock.Location;
             foreach (var block in Blocks)
             {
-                float dx = block.Location.X - outer.X;
-                float dy = block.Location.Y - outer.Y;
-                block.Location = new PointF(outer.X + dy, outer.Y - dx);
+                float dx = block.Location.X - axis.X;
+                float dy = block.Location.Y - axis.Y;
+                block.Location = new PointF(axis.X + dy, axis.Y - dx);
             }
 
             // 配置の回転
@@ -147,12 +147,12 @@ namespace Kowaris_ex.Game
         public void RotateRight()
         {
             // 見た目の回転
-            var outer = AxisBlock.Location;
+            var axis = AxisBlock.Location;
             foreach (var block in Blocks)
             {
-                float dx = block.Location.X - outer.X;
-                float dy = block.Location.Y - outer.Y;
-                block.Location = new PointF(outer.X - dy, outer.Y + dx);
+                float dx = block.Location.X - axis.X;
+                float dy = block.Location.Y - axis.Y;
+                block.Location = new PointF(axis.X - dy, axis.Y + dx);
             }
 
             // 配置の回転
@@ -182,14 +182,14 @@ namespace Kowaris_ex.Game
             var axPoint = AxisBlock.Location;
             foreach (var block in Blocks)
             {
-                var outer = block.Location;
-                var outerAlpha = block.Alpha;
+                var originalLocation = block.Location;
+                var originalAlpha = block.Alpha;
                 var gLoc = GhostLocation;
-                block.Location = new PointF(gLoc.X + outer.X - axPoint.X, gLoc.Y + outer.Y - axPoint.Y);
+                block.Location = new PointF(gLoc.X + originalLocation.X - axPoint.X, gLoc.Y + originalLocation.Y - axPoint.Y);
                 block.Alpha = alpha;
                 block.Draw();
-                block.Alpha = outerAlpha;
-                block.Location = outer;
+                block.Alpha = originalAlpha;
+                block.Location = originalLocation;
             }
         }
     }
