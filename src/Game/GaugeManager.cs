@@ -44,14 +44,14 @@ namespace Kowaris_ex.Game
 
             if (delimiterCount > 1)
             {
-                float semant = (float)GaugeImage.Height / delimiterCount;
+                float segmentHeight = (float)GaugeImage.Height / delimiterCount;
                 GaugeScaleRect = new DxRectangleF[delimiterCount - 1];
 
                 for (int i = 0; i < GaugeScaleRect.Length; i++)
                 {
                     GaugeScaleRect[i] = new DxRectangleF
                     {
-                        LocationF = new PointF(GaugeImage.X, GaugeImage.Y + ((i + 1) * semant) - 1),
+                        LocationF = new PointF(GaugeImage.X, GaugeImage.Y + ((i + 1) * segmentHeight) - 1),
                         SizeF = new SizeF(GaugeImage.WipeWidth, 2),
                         Alpha = 204,
                         RectangleColor = DxColor.Gray
