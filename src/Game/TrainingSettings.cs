@@ -11,7 +11,7 @@ namespace Kowaris_ex.Game
         public ParamInt MetalLineCount { get; private set; } = new ParamInt("メタルブロックの段数", 10, 0, 20, 1);
         public ParamBool EnabledAddingMetal { get; private set; } = new ParamBool("メタルブロックの追加", true);
         public ParamInt BlockColorCount { get; private set; } = new ParamInt("カラーブロックの色数", 5, 1, 7, 1);
-        public ParamInt BlockHP { get; private set; } = new ParamInt("カラーブロックのHP", 2000, 100, 10000, 100);
+        public ParamInt BlockHP { get; private set; } = new ParamInt("カラーブロックのHP", BlockData.DefaultBlockMaxHP, 100, 10000, 100);
         public ParamBool BlockDamageEnabled { get; private set; } = new ParamBool("落下ダメージ", true);
         public ParamInt BlockDisconnectParcentage { get; private set; } = new ParamInt("連結解除するHPの割合", 40, 0, 100, 1, "{0}%");
         public ParamBool BlockCrushEnabled { get; private set; } = new ParamBool("ダメージ消滅", true);
