@@ -33,7 +33,7 @@ namespace Kowaris_ex.Game.MatchGame
         private int NeedsLateralMovement;
         private bool IsRightMove;
         private int RotationCount;
-        private int NeedsRotaitonCount;
+        private int NeedsRotationCount;
         private bool IsRightRotation;
         private bool IsDropInterval;
         private bool IsDamageDrop = true;
@@ -898,7 +898,7 @@ namespace Kowaris_ex.Game.MatchGame
 
                 IntervalFrameCount = 0;
                 IsRightRotation = target.RotationCount < 3;
-                NeedsRotaitonCount = IsRightRotation ? target.RotationCount : 1;
+                NeedsRotationCount = IsRightRotation ? target.RotationCount : 1;
                 RotationCount = 0;
                 IsRightMove = startPoolLocation.X < target.PoolLocation.X;
                 NeedsLateralMovement = IsRightMove ?
@@ -991,16 +991,16 @@ namespace Kowaris_ex.Game.MatchGame
                     bool isOk2 = true;
                     foreach (Point point in target.Locations)
                     {
-                        var minoLoaction1 = new Point(location1.X + point.X, location1.Y + point.Y);
+                        var minoLocation1 = new Point(location1.X + point.X, location1.Y + point.Y);
 
-                        if (width <= minoLoaction1.X || !blocks[minoLoaction1.Y][minoLoaction1.X].IsNone)
+                        if (width <= minoLocation1.X || !blocks[minoLocation1.Y][minoLocation1.X].IsNone)
                         {
                             isOk = false;
                             break;
                         }
 
-                        var minoLoaction2 = new Point(location2.X + point.X, location2.Y + point.Y);
-                        if (!blocks[minoLoaction2.Y][minoLoaction2.X].IsNone)
+                        var minoLocation2 = new Point(location2.X + point.X, location2.Y + point.Y);
+                        if (!blocks[minoLocation2.Y][minoLocation2.X].IsNone)
                         {
                             if (rightSpace)
                             {
@@ -1036,16 +1036,16 @@ namespace Kowaris_ex.Game.MatchGame
                     var isOk2 = true;
                     foreach (Point point in target.Locations)
                     {
-                        var minoLoaction1 = new Point(location1.X + point.X, location1.Y + point.Y);
+                        var minoLocation1 = new Point(location1.X + point.X, location1.Y + point.Y);
 
-                        if (minoLoaction1.X < 0 || !blocks[minoLoaction1.Y][minoLoaction1.X].IsNone)
+                        if (minoLocation1.X < 0 || !blocks[minoLocation1.Y][minoLocation1.X].IsNone)
                         {
                             isOk = false;
                             break;
                         }
 
-                        var minoLoaction2 = new Point(location2.X + point.X, location2.Y + point.Y);
-                        if (!blocks[minoLoaction2.Y][minoLoaction2.X].IsNone)
+                        var minoLocation2 = new Point(location2.X + point.X, location2.Y + point.Y);
+                        if (!blocks[minoLocation2.Y][minoLocation2.X].IsNone)
                         {
                             if (leftSpace)
                             {
@@ -1125,7 +1125,7 @@ namespace Kowaris_ex.Game.MatchGame
                 var copyMino = ControlMino.Clone();
                 copyMino.Location = ControlMino.Location;
 
-                for (int i = 0; i < NeedsRotaitonCount; i++)
+                for (int i = 0; i < NeedsRotationCount; i++)
                 {
                     if (IsRightRotation)
                     {
@@ -1178,7 +1178,7 @@ namespace Kowaris_ex.Game.MatchGame
         {
             ControlCode code = ControlCode.None;
 
-            if (RotationCount < NeedsRotaitonCount)
+            if (RotationCount < NeedsRotationCount)
             {
                 if (CheckInterval())
                 {

@@ -122,7 +122,7 @@ namespace Kowaris_ex.Game.MatchGame
         /// 対戦相手にInitDataを送信する
         /// </summary>
         /// <returns>送信に成功したらtrueを返す（対戦相手が切断した場合はfalseを返す）</returns>
-        public bool SendInitData(bool isRevaival)
+        public bool SendInitData(bool isRevival)
         {
             SkipFrameCount = 0;
             MatchPlayDataHistory.Clear();
@@ -138,7 +138,7 @@ namespace Kowaris_ex.Game.MatchGame
             };
 
             string data;
-            if (isRevaival) data = JsonConvert.SerializeObject(new MatchPlayData() { Id = LeftGame.PlayerId, InitializeData = initData }, JsonSettings);
+            if (isRevival) data = JsonConvert.SerializeObject(new MatchPlayData() { Id = LeftGame.PlayerId, InitializeData = initData }, JsonSettings);
             else data = JsonConvert.SerializeObject(initData, JsonSettings);
 
             return Connector.SendData(data);

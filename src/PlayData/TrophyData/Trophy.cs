@@ -94,18 +94,18 @@ namespace Kowaris_ex.PlayData.TrophyData
       Data.Load();
       TrophyDetails[] afterTrophyDetails = Data.GetTrophies();
       TrophyDetails[] beforeTrophyDetails = BeforeData.GetTrophies();
-      List<TrophyDetails> updetedTrophyDetails = new List<TrophyDetails>();
+      List<TrophyDetails> updatedTrophyDetails = new List<TrophyDetails>();
       for(int i = 0; i < afterTrophyDetails.Length; i++)
       {
         TrophyDetails beforeTrophy = beforeTrophyDetails[i];
         TrophyDetails afterTrophy = afterTrophyDetails[i];
         if(beforeTrophy.Trophy < afterTrophy.Trophy)
         {
-          updetedTrophyDetails.Add(afterTrophy);
+          updatedTrophyDetails.Add(afterTrophy);
         }
       }
       BeforeData.Load();
-      return updetedTrophyDetails.ToArray();
+      return updatedTrophyDetails.ToArray();
     }
 
     public static TrophyDetails[] GetTrophyDetails()
