@@ -109,12 +109,12 @@ namespace Kowaris_ex.DxUtility
 
 		public void Rotate(int value)
 		{
-			int playerX = X + (Width / 2);
-			int playerY = Y + (Height / 2);
+			int centerX = X + (Width / 2);
+			int centerY = Y + (Height / 2);
 
 			if (EnabledDrawing)
 			{
-				DX.DrawRotaGraph(playerX, playerY, 1.0, Math.PI / 180 * value, Handle, DX.TRUE);
+				DX.DrawRotaGraph(centerX, centerY, 1.0, Math.PI / 180 * value, Handle, DX.TRUE);
 			}
 		}
 

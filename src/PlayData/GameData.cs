@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace Kowaris_ex.PlayData {
 	class GameData {
 		[JsonIgnore]
-		const long MinutePerMilliseconds = 60 * 1000;
+		const long MillisecondsPerMinute = 60 * 1000;
 
 		#region プレイヤー名
 		[JsonIgnore]
@@ -115,7 +115,7 @@ namespace Kowaris_ex.PlayData {
 				if (PlayTime == 0) {
 					return "-";
 				} else {
-					float val = Score / (PlayTime / (float)MinutePerMilliseconds);
+					float val = Score / (PlayTime / (float)MillisecondsPerMinute);
 					return string.Format("{0:f3}", val);
 				}
 			}
@@ -142,7 +142,7 @@ namespace Kowaris_ex.PlayData {
 				if (PlayTime == 0) {
 					return "-";
 				} else {
-					float val = Lines / (PlayTime / (float)MinutePerMilliseconds);
+					float val = Lines / (PlayTime / (float)MillisecondsPerMinute);
 					return string.Format("{0:f3}", val);
 				}
 			}
@@ -169,7 +169,7 @@ namespace Kowaris_ex.PlayData {
 				if (PlayTime == 0) {
 					return "-";
 				} else {
-					float val = TotalMino / (PlayTime / (float)MinutePerMilliseconds);
+					float val = TotalMino / (PlayTime / (float)MillisecondsPerMinute);
 					return string.Format("{0:f3}", val);
 				}
 			}

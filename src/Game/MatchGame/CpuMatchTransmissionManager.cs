@@ -332,11 +332,11 @@ namespace Kowaris_ex.Game.MatchGame
                 bool isDxBottom = dxBottom != emptyLocation && dxBottom.Y == bottomHeightArray[dxBottom.X];
                 bool isDyBottom = dyBottom != emptyLocation && dyBottom.Y == bottomHeightArray[dyBottom.X];
 
-                var mg = game.MinoMng.GetNextMinos();
+                var nextMinos = game.MinoMng.GetNextMinos();
                 bool hasBomb = false;
-                for (int j = 0; j < 3 && j < mg.Length; j++)
+                for (int j = 0; j < 3 && j < nextMinos.Length; j++)
                 {
-                    if (!mg[j].Blocks[0].IsBomb && 9 <= mg[j].Blocks.Length)
+                    if (!nextMinos[j].Blocks[0].IsBomb && 9 <= nextMinos[j].Blocks.Length)
                     {
                         hasBomb = true;
                         break;
