@@ -95,8 +95,7 @@ namespace Kowaris_ex
             DxUtility.DxString.Initialize();
 
             // ゲーム起動回数を加算
-            var data = Record.Data;
-            data.StartupCount++;
+            Record.Data.StartupCount++;
 
             Record.InitTrophyNotice();
 

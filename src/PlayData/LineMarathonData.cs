@@ -122,8 +122,7 @@ namespace Kowaris_ex.PlayData {
 			switch (line) {
 				case 50: {
 						if (isClear) {
-							long tmp = ClearCount50Lines + 1;
-							ClearCount50Lines = tmp;
+							ClearCount50Lines++;
 
 							if (newData.RotateCount == 0) {
 								if ((NoRotateHighScore50Lines == 0) || (newData.ClearTime < NoRotateHighScore50Lines)) {
@@ -144,8 +143,7 @@ namespace Kowaris_ex.PlayData {
 					}
 				case 300: {
 						if (isClear) {
-							long tmp = ClearCount300Lines + 1;
-							ClearCount300Lines = tmp;
+							ClearCount300Lines++;
 
 							if (newData.RotateCount == 0) {
 								if ((NoRotateHighScore300Lines == 0) || (newData.ClearTime < NoRotateHighScore300Lines)) {
@@ -166,8 +164,7 @@ namespace Kowaris_ex.PlayData {
 					}
 				case 1000: {
 						if (isClear) {
-							long tmp = ClearCount1000Lines + 1;
-							ClearCount1000Lines = tmp;
+							ClearCount1000Lines++;
 
 							if (newData.RotateCount == 0) {
 								if ((NoRotateHighScore1000Lines == 0) || (newData.ClearTime < NoRotateHighScore1000Lines)) {

@@ -7,18 +7,14 @@ namespace Kowaris_ex.PlayData {
 
 		public void ApplyResult(bool isRoomMatch, bool isWin) {
 			if (isRoomMatch) {
-				long tmp = RoomMatchCount + 1;
-				RoomMatchCount = tmp;
+				RoomMatchCount++;
 				if (isWin) {
-					tmp = RoomMatchWinCount + 1;
-					RoomMatchWinCount = tmp;
+					RoomMatchWinCount++;
 				}
 			} else {
-				long tmp = FreeMatchCount + 1;
-				FreeMatchCount = tmp;
+				FreeMatchCount++;
 				if (isWin) {
-					tmp = FreeMatchWinCount + 1;
-					FreeMatchWinCount = tmp;
+					FreeMatchWinCount++;
 				}
 			}
 		}

@@ -110,8 +110,7 @@ namespace Kowaris_ex.PlayData {
 			switch (minute) {
 				case 1: {
 						if (isClear) {
-							long tmp = ClearCount1Minute + 1;
-							ClearCount1Minute = tmp;
+							ClearCount1Minute++;
 						}
 						if ((newData.RotateCount == 0) && (NoRotateHighScore1Minute < newData.Score)) {
 							NoRotateHighScore1Minute = newData.Score;
@@ -125,8 +124,7 @@ namespace Kowaris_ex.PlayData {
 					}
 				case 3: {
 						if (isClear) {
-							long tmp = ClearCount3Minutes + 1;
-							ClearCount3Minutes = tmp;
+							ClearCount3Minutes++;
 						}
 						if ((newData.RotateCount == 0) && (NoRotateHighScore3Minutes < newData.Score)) {
 							NoRotateHighScore3Minutes = newData.Score;
@@ -140,8 +138,7 @@ namespace Kowaris_ex.PlayData {
 					}
 				case 10: {
 						if (isClear) {
-							long tmp = ClearCount10Minutes + 1;
-							ClearCount10Minutes = tmp;
+							ClearCount10Minutes++;
 						}
 						if ((newData.RotateCount == 0) && (NoRotateHighScore10Minutes < newData.Score)) {
 							NoRotateHighScore10Minutes = newData.Score;
