@@ -9,7 +9,7 @@ namespace Kowaris_ex
 
         public SceneManager()
         {
-            DX.ChangeFont("ニコ角v2");
+            DX.ChangeFont(DxUtility.DxString.DefaultFontName);
 
             DX.ChangeFontType(DX.DX_FONTTYPE_ANTIALIASING_8X8);
 

@@ -38,7 +38,7 @@ namespace Kowaris_ex.DxUtility
 
         // MAIN MENU用の画像(共通)
         public static DxImage MenuBackImage { get; private set; } = new DxImage(PublicFolders.MenuFolder, "MenuBack.png");
-        public static DxImage LongPanelImage { get; private set; } = new DxImage("Image", "LongMessagePanel.png");
+        public static DxImage LongPanelImage { get; private set; } = new DxImage(PublicFolders.ImageFolder, "LongMessagePanel.png");
         public static DxImage LargeMenuImage { get; private set; } = new DxImage(PublicFolders.MainMenuFolder, "LargeMenuItem.png");
         public static DxImage LargeSelectMenuImage { get; private set; } = new DxImage(PublicFolders.MainMenuFolder, "LargeSelectMenuItem.png");
         public static DxImage LargePressMenuImage { get; private set; } = new DxImage(PublicFolders.MainMenuFolder, "LargePressMenuItem.png");

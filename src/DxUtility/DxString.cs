@@ -10,7 +10,7 @@ namespace Kowaris_ex.DxUtility
     internal class DxString : DxDrawing
     {
         public const string DefaultFontName = "ニコ角v2";
-        private static readonly string DefaultFontFile = Path.Combine("Font", "nicokaku_v2.ttf");
+        private static readonly string DefaultFontFile = Path.Combine(PublicFolders.FontFolder, "nicokaku_v2.ttf");
         private static IntPtr DefaultFontFileHandle = IntPtr.Zero;
 
         private static int _VeryLargeDefaultFont = -1;
