@@ -31,11 +31,11 @@ namespace Kowaris_ex.Secenes {
 		/// <summary>
 		///     スライド用カウンパー
 		/// </summary>
-		private int SrideCount;
+		private int SlideCount;
 		/// <summary>
 		///     スライド用数値
 		/// </summary>
-		private float SrideNumF;
+		private float SlideNumF;
 
 		#region 演出用時間 終了フレーム数
 
@@ -315,19 +315,19 @@ namespace Kowaris_ex.Secenes {
 					// ブラック背景
 					BackImage.Draw();
 					// 左山の画像表示
-					LeftImage.X = (int)(-SrideNumF);
+					LeftImage.X = (int)(-SlideNumF);
 					LeftImage.Draw();
 					// 右山の画像表示
-					RightImage.X = (int)SrideNumF;
+					RightImage.X = (int)SlideNumF;
 					RightImage.Draw();
 					// 演出白ブロック表示
 					CutLineImage.Draw();
 					// スライドさせるカウンタを増やす
-					SrideCount++;
+					SlideCount++;
 					// 移動先を求める
-					SrideNumF = 420f - (float)(420 * Math.Cos(Math.PI / 40 * SrideCount));
+					SlideNumF = 420f - (float)(420 * Math.Cos(Math.PI / 40 * SlideCount));
 					// 移動先が描画位置を超えているか
-					if (SrideNumF > 420) {
+					if (SlideNumF > 420) {
 						// 崩壊音を鳴らす
 						CrushSound.Play();
 						// シーン進捗を増やす
