@@ -276,12 +276,12 @@ namespace Kowaris_ex.Secenes.MenuScenes.OnlineMatch
 
             int i = 0;
 
-            DxColor DrawMatchIdOkColor = RoomMatchManager.IsTeamMatch ? DxColor.White : DxColor.DefaultGreenBlock;
+            DxColor matchOkColor = RoomMatchManager.IsTeamMatch ? DxColor.White : DxColor.DefaultGreenBlock;
 
             if (IsOwner)
             {
                 OwnerNameText.DrawingString = $"オーナー {settings.PlayerName} {handi} {matchOk}";
-                OwnerNameText.StringColor = IsMatchOk ? DrawMatchIdOkColor : DxColor.Black;
+                OwnerNameText.StringColor = IsMatchOk ? matchOkColor : DxColor.Black;
                 OwnerTeamRect.RectangleColor = TeamColorUtility.GetTeamDxColor(RoomMatchManager.Team);
 
                 foreach (var room in RoomMatchManager.PairsData)
@@ -289,7 +289,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.OnlineMatch
                     string memberHandi = $"[{HandicapSettings.GetLevelString(room.Value.HandicapLevel)}]";
                     string memberMatchOk = room.Value.IsMatchOk ? "[対戦準備OK]" : "";
                     MemberNameText[i].DrawingString = $"{room.Value.Name} {memberHandi} {memberMatchOk}";
-                    MemberNameText[i].StringColor = room.Value.IsMatchOk ? DrawMatchIdOkColor : DxColor.Black;
+                    MemberNameText[i].StringColor = room.Value.IsMatchOk ? matchOkColor : DxColor.Black;
                     MemberTeamRect[i].RectangleColor = TeamColorUtility.GetTeamDxColor(room.Value.Team);
                     i++;
                 }
@@ -297,7 +297,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.OnlineMatch
             else
             {
                 MemberNameText[i].DrawingString = $"{settings.PlayerName} {handi} {matchOk}";
-                MemberNameText[i].StringColor = IsMatchOk ? DrawMatchIdOkColor : DxColor.Black;
+                MemberNameText[i].StringColor = IsMatchOk ? matchOkColor : DxColor.Black;
                 MemberTeamRect[i].RectangleColor = TeamColorUtility.GetTeamDxColor(RoomMatchManager.Team);
                 i++;
 
@@ -309,13 +309,13 @@ namespace Kowaris_ex.Secenes.MenuScenes.OnlineMatch
                     if (room.Value.IsRoomOwner)
                     {
                         OwnerNameText.DrawingString = $"オーナー {room.Value.Name} {roomHandi} {roomMatchOk}";
-                        OwnerNameText.StringColor = room.Value.IsMatchOk ? DrawMatchIdOkColor : DxColor.Black;
+                        OwnerNameText.StringColor = room.Value.IsMatchOk ? matchOkColor : DxColor.Black;
                         OwnerTeamRect.RectangleColor = TeamColorUtility.GetTeamDxColor(room.Value.Team);
                     }
                     else
                     {
                         MemberNameText[i].DrawingString = $"{room.Value.Name} {roomHandi} {roomMatchOk}";
-                        MemberNameText[i].StringColor = room.Value.IsMatchOk ? DrawMatchIdOkColor : DxColor.Black;
+                        MemberNameText[i].StringColor = room.Value.IsMatchOk ? matchOkColor : DxColor.Black;
                         MemberTeamRect[i].RectangleColor = TeamColorUtility.GetTeamDxColor(room.Value.Team);
                         i++;
                     }
@@ -701,14 +701,12 @@ namespace Kowaris_ex.Secenes.MenuScenes.OnlineMatch
 
             foreach (var room in RoomMatchManager.PairsData.Values)
             {
-                var handicap = new HandicapSettings(room.HandicapLevel);
-
                 var match = new BattleInitializeData()
                 {
                     Name = room.Name,
                     Id = room.Id,
                     Team = room.Team,
-                    Handicap = handicap
+                    Handicap = new HandicapSettings(room.HandicapLevel)
                 };
                 inits.Add(match);
             }
