@@ -86,8 +86,8 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent
                     block.BlockColor = color;
                     block.Location = new Point(blockStartPoint.X + BlockData.BlockSize.Width * j, blockY);
 
-                    var blockHp = decreaseHP * (j % CrackCount) + 1;
-                    block.DecreaseHP(blockHp);
+                    var damage = decreaseHP * (j % CrackCount) + 1;
+                    block.DecreaseHP(damage);
 
                     PreviewBlocks[i * CrackCount + j] = block;
                 }
