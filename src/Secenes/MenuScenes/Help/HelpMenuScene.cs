@@ -92,7 +92,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help
                     NextScene = new CreditScene();
                     break;
                 default:
-                    NextScene = new MainMenuScene(5);
+                    NextScene = new MainMenuScene(MainMenuScene.HelpIndex);
                     break;
             }
         }

@@ -147,7 +147,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.OnlineMatch
                     base.NextScene = new OnlineMatchMenuScene(3);
                     break;
                 default:
-                    base.NextScene = new MainMenuScene(2);
+                    base.NextScene = new MainMenuScene(MainMenuScene.OnlineMatchIndex);
                     break;
             }
         }
