@@ -183,7 +183,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent
                 {
                     case GameMode.ScoreAttack:
                         TimeLimit = Convert.ToInt32(Details.Option);
-                        TimeLimitSpan = new TimeSpan(TimeLimit * 10000000L * 60L);
+                        TimeLimitSpan = new TimeSpan(TimeLimit * TimeSpan.TicksPerSecond * 60L);
 
                         GameModePanel.RectangleColor = DxColor.DefaultGreenBlock;
                         GameModeText.DrawingString = $"Score\nAttack\n{TimeLimit} minute" + (TimeLimit == 1 ? "" : "s");
@@ -201,7 +201,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent
                     case GameMode.Endless:
                         SubMode = (GameMode)Convert.ToInt32(Details.Option);
 
-                        TimeLimitSpan = new TimeSpan(1 * 10000000L * 60L);
+                        TimeLimitSpan = new TimeSpan(1 * TimeSpan.TicksPerSecond * 60L);
                         EndlessTimeLimit = TimeLimitSpan.TotalMilliseconds;
 
                         EndlessMinoLimit = DefaultEndlessMinoLimit;
