@@ -61,13 +61,11 @@ namespace Kowaris_ex.Secenes.MenuScenes.OnlineMatch
             MenuTitleText.SetMiddle(15);
 
             PlayerNamePanel.Location = new Point(0, MenuTitleImage.Height);
-            const int alpha = 191;
-            PlayerNamePanel.Alpha = alpha;
+            PlayerNamePanel.Alpha = 191;
 
-            var properties = Properties.Settings.Default;
             PlayerNameText.StringColor = DxColor.Black;
             PlayerNameText.DrawingString = "プレイヤー名 " +
-                properties.PlayerName;
+                Properties.Settings.Default.PlayerName;
             PlayerNameText.DrawingArea = new Rectangle(
                 PlayerNamePanel.Location, PlayerNamePanel.Size);
             PlayerNameText.SetMiddle(15);
