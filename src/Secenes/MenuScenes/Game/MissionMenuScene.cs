@@ -106,7 +106,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
         /// <summary>
         /// 難易度の文字
         /// </summary>
-        private readonly DxString CleardText = new DxString(DxStringSize.Default);
+        private readonly DxString ClearedText = new DxString(DxStringSize.Default);
 
         /// <summary>
         /// ゲーム設定の文字
@@ -360,8 +360,8 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
             GameSettingBack.RectangleColor = DxColor.Black;
 
             // ゲーム設定部位置指定
-            CleardText.Location = new Point(GameSettingBack.X + 10, GameSettingBack.Y + 10);
-            GameSettingText.Location = CleardText.Location;
+            ClearedText.Location = new Point(GameSettingBack.X + 10, GameSettingBack.Y + 10);
+            GameSettingText.Location = ClearedText.Location;
 
             TotalClearedText.DrawingString = $"合計クリア数 {CheckIcons.Count} / {MasterData.MissionData.Length}";
             TotalClearedText.Location = new Point(GameSettingBack.X + 10, Program.WindowSize.Height - TotalClearedText.Height - 10);
@@ -410,14 +410,14 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
             if (PlayData.Record.Data.Mission.ClearedMissions.Contains(data.Id))
             {
                 // 選んでいるデータ部クリア済み情報設定
-                CleardText.DrawingString = $"クリア済み";
-                CleardText.StringColor = DxColor.Green;
+                ClearedText.DrawingString = $"クリア済み";
+                ClearedText.StringColor = DxColor.Green;
             }
             else
             {
                 // 選んでいるデータ部クリア済み情報設定
-                CleardText.DrawingString = $"未クリア";
-                CleardText.StringColor = DxColor.White;
+                ClearedText.DrawingString = $"未クリア";
+                ClearedText.StringColor = DxColor.White;
             }
 
             // ゲーム設定情報設定
@@ -642,7 +642,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 
             // ゲーム設定
             GameSettingBack.DrawAlpha();
-            CleardText.Draw();
+            ClearedText.Draw();
             GameSettingText.Draw();
             GuideSettingText.Draw();
             TotalClearedText.Draw();
