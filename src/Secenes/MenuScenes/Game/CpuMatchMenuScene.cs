@@ -532,7 +532,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 
             if (SelectedIndex == 6)
             {
-                NextScene = new GameMenuScene(5);
+                NextScene = new GameMenuScene(GameMenuScene.CpuMatchIndex);
             }
             else
             {

@@ -118,7 +118,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
                         break;
 
                     default:
-                        NextScene = new GameMenuScene(2);
+                        NextScene = new GameMenuScene(GameMenuScene.EndlessModeIndex);
                         return;
 
                 }

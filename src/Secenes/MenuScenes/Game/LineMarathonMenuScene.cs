@@ -73,7 +73,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 					NextScene = new GameScene(GameMode.LineMarathon, 1000);
 					break;
 				default:
-					NextScene = new GameMenuScene(1);
+					NextScene = new GameMenuScene(GameMenuScene.LineMarathonIndex);
 					return;
 			}
 			MenuBackgroundMusic.Stop();

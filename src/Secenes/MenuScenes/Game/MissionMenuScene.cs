@@ -807,12 +807,12 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
                 else
                 {
                     MessageBox.Show(message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    NextScene = new GameMenuScene(3);
+                    NextScene = new GameMenuScene(GameMenuScene.MissionModeIndex);
                 }
             }
             else
             {
-                NextScene = new GameMenuScene(3);
+                NextScene = new GameMenuScene(GameMenuScene.MissionModeIndex);
             }
         }
 

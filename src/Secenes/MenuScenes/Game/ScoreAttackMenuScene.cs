@@ -72,7 +72,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 					NextScene = new GameScene(GameMode.ScoreAttack, 10);
 					break;
 				default:
-					NextScene = new GameMenuScene(0);
+					NextScene = new GameMenuScene(GameMenuScene.ScoreAttackIndex);
 					return;
 			}
 			MenuBackgroundMusic.Stop();

@@ -497,7 +497,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 			{
 				if (SelectedIndex == 3)
 				{
-					NextScene = new GameMenuScene(4);
+					NextScene = new GameMenuScene(GameMenuScene.TrainingModeIndex);
 				}
 				else
 				{
