@@ -272,7 +272,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             PageText.Draw();
             for (int i = 0; i < ItemCount; i++)
             {
-                var index = SelectedIndex * 4 + i;
+                var index = SelectedIndex * ItemCount + i;
                 if (MinoList.Count == index)
                 {
                     break;

@@ -251,9 +251,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 			{
 				if (!IsSlideNow && 0 < SlideCount)
 				{
-					if (8 < SlideCount)
+					if (MaxDisplay < SlideCount)
 					{
-						SlideTimes = 8;
+						SlideTimes = MaxDisplay;
 					}
 					else
 					{
@@ -269,9 +269,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 			{
 				if (!IsSlideNow && SlideCount < MaxSlideCount)
 				{
-					if (8 < MaxSlideCount - SlideCount)
+					if (MaxDisplay < MaxSlideCount - SlideCount)
 					{
-						SlideTimes = 8;
+						SlideTimes = MaxDisplay;
 					}
 					else
 					{

@@ -320,7 +320,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
             MaxSlideCount = DataCount - ViewDataCount;
 
             ScrollBarBack.Location = new Point(Program.WindowSize.Width / 2 - ScrollBar.Width, UpArrowArea.Bottom);
-            ScrollBarBack.Size = new Size(ScrollBar.Width, ItemImage.Height * 8);
+            ScrollBarBack.Size = new Size(ScrollBar.Width, ItemImage.Height * ViewDataCount);
             ScrollBarBack.Alpha = 127;
             ScrollBar.Location = ScrollBarBack.Location;
 
