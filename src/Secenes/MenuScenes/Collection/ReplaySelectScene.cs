@@ -181,8 +181,8 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 				DataEnableItemImages[i] = DataEnableItemImage.Clone();
 				DataItemTextImages[i] = new DxString(DxStringSize.Default);
 
-				var textArea = new Rectangle(DataCount, startY + height * i,
-					DataItemImage.Width - ScrollBar.Width - DataCount, DataItemImage.Height);
+				var textArea = new Rectangle(50, startY + height * i,
+					DataItemImage.Width - ScrollBar.Width - 50, DataItemImage.Height);
 				DataItemTextImages[i].DrawingArea = textArea;
 			}
 
@@ -265,7 +265,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 					DataItemTextImages[i].DrawingString = string.Format($"{dataIndex + 1,4}");
 				}
 
-				DataItemTextImages[i].SetMiddle(DataCount);
+				DataItemTextImages[i].SetMiddle(50);
 			}
 
 			if (PageSelectedIndex > 0)
