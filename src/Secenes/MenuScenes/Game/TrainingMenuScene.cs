@@ -139,7 +139,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 			{
 				SettingSelectRect.Location = new Point(0, SettingItemTexts[SettingSelectedIndex].DrawingArea.Y);
 				SelectIconImage.DrawingArea = SettingItemTexts[SettingSelectedIndex].DrawingArea;
-				SelectIconImage.SetMiddle(PageItemCount * 3);
+				SelectIconImage.SetMiddle(15);
 				LeftArrow.Location = GrayLeftArrows[SettingSelectedIndex].Location;
 				RightArrow.Location = GrayRightArrows[SettingSelectedIndex].Location;
 				int index = PageItemCount * PageIndex + SettingSelectedIndex;
