@@ -159,10 +159,10 @@ namespace Kowaris_ex.Secenes.MenuScenes
                 DxImage menuItem = MenuItemImage.Clone();
 
                 // インターバル終了座標＋メニューの長さで中央に持ってくる
-                int sory = topY + interAndMenuHeight * i;
+                int itemY = topY + interAndMenuHeight * i;
 
                 menuItem.DrawingArea = DrawingArea;
-                menuItem.SetCenter(sory);
+                menuItem.SetCenter(itemY);
 
                 MenuItemImages[i] = menuItem;
 
