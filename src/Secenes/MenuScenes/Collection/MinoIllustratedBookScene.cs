@@ -152,39 +152,39 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
                     var mino = new MinoData(pair.Key, color);
 
                     // 最小矩形位置を求める（複数ブロック回避）
-                    var pooltmp = new Point(0, 0);
-                    var pool1 = new Point(0, 0);
+                    var topLeft = new Point(0, 0);
+                    var bottomRight = new Point(0, 0);
                     foreach (var p in mino.PoolPlacement)
                     {
-                        if (p.X < pooltmp.X)
+                        if (p.X < topLeft.X)
                         {
-                            pooltmp.X = p.X;
+                            topLeft.X = p.X;
                         }
-                        if (p.Y < pooltmp.Y)
+                        if (p.Y < topLeft.Y)
                         {
-                            pooltmp.Y = p.Y;
+                            topLeft.Y = p.Y;
                         }
 
-                        if (pool1.X < p.X)
+                        if (bottomRight.X < p.X)
                         {
-                            pool1.X = p.X;
+                            bottomRight.X = p.X;
                         }
-                        if (pool1.Y < p.Y)
+                        if (bottomRight.Y < p.Y)
                         {
-                            pool1.Y = p.Y;
+                            bottomRight.Y = p.Y;
                         }
                     }
-                    pool1.X++;
-                    pool1.Y++;
+                    bottomRight.X++;
+                    bottomRight.Y++;
 
                     // 中心位置計算
                     var area = MinoDisplayArea[i];
                     var blockSize = BlockData.BlockSize;
-                    var minoSize = new Size((pool1.X - pooltmp.X) * blockSize.Width, (pool1.Y - pooltmp.Y) * blockSize.Height);
+                    var minoSize = new Size((bottomRight.X - topLeft.X) * blockSize.Width, (bottomRight.Y - topLeft.Y) * blockSize.Height);
                     var center = (PointF)new Point(area.X + ((area.Width - minoSize.Width) / 2), area.Y + ((area.Height - minoSize.Height) / 2));
 
                     // 補正済み座標（複数ブロック回避）
-                    mino.Location = new PointF(center.X - (pooltmp.X * blockSize.Width), center.Y - (pooltmp.Y * blockSize.Height));
+                    mino.Location = new PointF(center.X - (topLeft.X * blockSize.Width), center.Y - (topLeft.Y * blockSize.Height));
 
                     MinoViews[i] = mino;
 
