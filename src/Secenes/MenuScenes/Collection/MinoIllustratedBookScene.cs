@@ -44,7 +44,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
         // Minoの表示位置を指定するパネル
         private readonly Rectangle[] MinoDisplayArea = new Rectangle[ItemCount];
 
-        private int SelectedIndex;
+        private int PageIndex;
         private readonly int MaxPageCount;
 
         /// <summary>
@@ -129,9 +129,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
         private void SetMinoInfo()
         {
             // 選択しているミノ列の最初のインデックス番号
-            var minoBeginIndex = ItemCount * SelectedIndex;
+            var minoBeginIndex = ItemCount * PageIndex;
 
-            PageText.DrawingString = $"ページ {SelectedIndex + 1}/{MaxPageCount}";
+            PageText.DrawingString = $"ページ {PageIndex + 1}/{MaxPageCount}";
             PageText.Location = new Point(RightArrow.X - PageText.Width, PageText.Y);
 
             // ４ミノ分表示する
@@ -210,9 +210,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             if (KeyManager.MenuLeft.IsKeepPress && !KeyManager.MenuRight.IsPress)
             {
                 // 前
-                if (0 < SelectedIndex)
+                if (0 < PageIndex)
                 {
-                    SelectedIndex--;
+                    PageIndex--;
                     SetMinoInfo();
                     CursorMoveSound.Play();
                 }
@@ -222,9 +222,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             if (KeyManager.MenuRight.IsKeepPress && !KeyManager.MenuLeft.IsPress)
             {
                 // 後
-                if (SelectedIndex < MaxPageCount - 1)
+                if (PageIndex < MaxPageCount - 1)
                 {
-                    SelectedIndex++;
+                    PageIndex++;
                     SetMinoInfo();
                     CursorMoveSound.Play();
                 }
@@ -250,7 +250,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             MenuTitleText.Draw();
             KeyInfoPanel.Draw();
 
-            if (0 < SelectedIndex)
+            if (0 < PageIndex)
             {
                 LeftArrow.Draw();
             }
@@ -259,7 +259,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
                 GrayLeftArrow.Draw();
             }
 
-            if (SelectedIndex < MaxPageCount - 1)
+            if (PageIndex < MaxPageCount - 1)
             {
                 RightArrow.Draw();
             }
@@ -272,7 +272,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             PageText.Draw();
             for (int i = 0; i < ItemCount; i++)
             {
-                var index = SelectedIndex * ItemCount + i;
+                var index = PageIndex * ItemCount + i;
                 if (MinoList.Count == index)
                 {
                     break;
