@@ -936,7 +936,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 		/// </summary>
 		private void DeleteSelectFiles()
 		{
-			var removeList = new List<ReplayDataFile>();
+			var remainingFiles = new List<ReplayDataFile>();
 			foreach (var file in DataFiles)
 			{
 				if (file.IsSelected)
@@ -946,17 +946,17 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 					{
 						MessageBox.Show("リプレイデータの削除に失敗しました\n" + errorMes, Application.ProductName,
 							MessageBoxButtons.OK, MessageBoxIcon.Error);
-						removeList.Add(file);
+						remainingFiles.Add(file);
 					}
 				}
 				else
 				{
-					removeList.Add(file);
+					remainingFiles.Add(file);
 				}
 			}
 
 			DataFiles.Clear();
-			DataFiles.AddRange(removeList);
+			DataFiles.AddRange(remainingFiles);
 			ResetDataText();
 		}
 
