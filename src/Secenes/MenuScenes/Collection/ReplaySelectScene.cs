@@ -262,7 +262,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 				}
 				else
 				{
-					DataItemTextImages[i].DrawingString = string.Format($"{dataIndex + 1,4}");
+					DataItemTextImages[i].DrawingString = $"{dataIndex + 1,4}";
 				}
 
 				DataItemTextImages[i].SetMiddle(50);
@@ -270,7 +270,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 
 			if (PageSelectedIndex > 0)
 			{
-				BeforeText.DrawingString = string.Format($"{(PageSelectedIndex - 1) * DataCount + 1}～{PageSelectedIndex * DataCount}");
+				BeforeText.DrawingString = $"{(PageSelectedIndex - 1) * DataCount + 1}～{PageSelectedIndex * DataCount}";
 				BeforeText.SetMiddle(BeforeGrayLeftArrow.X + BeforeGrayLeftArrow.Width + 5);
 			}
 			else
@@ -280,7 +280,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 
 			if (PageSelectedIndex < MaxPageCount - 1)
 			{
-				NextText.DrawingString = string.Format($"{(PageSelectedIndex + 1) * DataCount + 1}～{(PageSelectedIndex + 2) * DataCount}");
+				NextText.DrawingString = $"{(PageSelectedIndex + 1) * DataCount + 1}～{(PageSelectedIndex + 2) * DataCount}";
 				NextText.SetMiddle(NextGrayRightArrow.X - NextText.Width - 5);
 			}
 			else
@@ -996,7 +996,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 				}
 				else
 				{
-					DataItemTextImages[i].DrawingString = string.Format($"{dataIndex + 1,4}");
+					DataItemTextImages[i].DrawingString = $"{dataIndex + 1,4}";
 				}
 			}
 
