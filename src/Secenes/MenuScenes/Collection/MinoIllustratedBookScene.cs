@@ -44,7 +44,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
         // Minoの表示位置を指定するパネル
         private readonly Rectangle[] MinoDisplayArea = new Rectangle[ItemCount];
 
-        private int SelectedIndex;
+        private int PageIndex;
         private readonly int MaxPageCount;
 
         /// <summary>
@@ -129,9 +129,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
         private void SetMinoInfo()
         {
             // 選択しているミノ列の最初のインデックス番号
-            var minoBeginIndex = ItemCount * SelectedIndex;
+            var minoBeginIndex = ItemCount * PageIndex;
 
-            PageText.DrawingString = $"ページ {SelectedIndex + 1}/{MaxPageCount}";
+            PageText.DrawingString = $"ページ {PageIndex + 1}/{MaxPageCount}";
             PageText.Location = new Point(RightArrow.X - PageText.Width, PageText.Y);
 
             // ４ミノ分表示する
@@ -152,39 +152,39 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
                     var mino = new MinoData(pair.Key, color);
 
                     // 最小矩形位置を求める（複数ブロック回避）
-                    var pooltmp = new Point(0, 0);
-                    var pool1 = new Point(0, 0);
+                    var topLeft = new Point(0, 0);
+                    var bottomRight = new Point(0, 0);
                     foreach (var p in mino.PoolPlacement)
                     {
-                        if (p.X < pooltmp.X)
+                        if (p.X < topLeft.X)
                         {
-                            pooltmp.X = p.X;
+                            topLeft.X = p.X;
                         }
-                        if (p.Y < pooltmp.Y)
+                        if (p.Y < topLeft.Y)
                         {
-                            pooltmp.Y = p.Y;
+                            topLeft.Y = p.Y;
                         }
 
-                        if (pool1.X < p.X)
+                        if (bottomRight.X < p.X)
                         {
-                            pool1.X = p.X;
+                            bottomRight.X = p.X;
                         }
-                        if (pool1.Y < p.Y)
+                        if (bottomRight.Y < p.Y)
                         {
-                            pool1.Y = p.Y;
+                            bottomRight.Y = p.Y;
                         }
                     }
-                    pool1.X++;
-                    pool1.Y++;
+                    bottomRight.X++;
+                    bottomRight.Y++;
 
                     // 中心位置計算
                     var area = MinoDisplayArea[i];
                     var blockSize = BlockData.BlockSize;
-                    var minoSize = new Size((pool1.X - pooltmp.X) * blockSize.Width, (pool1.Y - pooltmp.Y) * blockSize.Height);
+                    var minoSize = new Size((bottomRight.X - topLeft.X) * blockSize.Width, (bottomRight.Y - topLeft.Y) * blockSize.Height);
                     var center = (PointF)new Point(area.X + ((area.Width - minoSize.Width) / 2), area.Y + ((area.Height - minoSize.Height) / 2));
 
                     // 補正済み座標（複数ブロック回避）
-                    mino.Location = new PointF(center.X - (pooltmp.X * blockSize.Width), center.Y - (pooltmp.Y * blockSize.Height));
+                    mino.Location = new PointF(center.X - (topLeft.X * blockSize.Width), center.Y - (topLeft.Y * blockSize.Height));
 
                     MinoViews[i] = mino;
 
@@ -210,9 +210,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             if (KeyManager.MenuLeft.IsKeepPress && !KeyManager.MenuRight.IsPress)
             {
                 // 前
-                if (0 < SelectedIndex)
+                if (0 < PageIndex)
                 {
-                    SelectedIndex--;
+                    PageIndex--;
                     SetMinoInfo();
                     CursorMoveSound.Play();
                 }
@@ -222,9 +222,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             if (KeyManager.MenuRight.IsKeepPress && !KeyManager.MenuLeft.IsPress)
             {
                 // 後
-                if (SelectedIndex < MaxPageCount - 1)
+                if (PageIndex < MaxPageCount - 1)
                 {
-                    SelectedIndex++;
+                    PageIndex++;
                     SetMinoInfo();
                     CursorMoveSound.Play();
                 }
@@ -250,7 +250,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             MenuTitleText.Draw();
             KeyInfoPanel.Draw();
 
-            if (0 < SelectedIndex)
+            if (0 < PageIndex)
             {
                 LeftArrow.Draw();
             }
@@ -259,7 +259,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
                 GrayLeftArrow.Draw();
             }
 
-            if (SelectedIndex < MaxPageCount - 1)
+            if (PageIndex < MaxPageCount - 1)
             {
                 RightArrow.Draw();
             }
@@ -272,7 +272,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
             PageText.Draw();
             for (int i = 0; i < ItemCount; i++)
             {
-                var index = SelectedIndex * 4 + i;
+                var index = PageIndex * ItemCount + i;
                 if (MinoList.Count == index)
                 {
                     break;

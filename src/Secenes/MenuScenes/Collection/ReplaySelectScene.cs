@@ -181,8 +181,8 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 				DataEnableItemImages[i] = DataEnableItemImage.Clone();
 				DataItemTextImages[i] = new DxString(DxStringSize.Default);
 
-				var textArea = new Rectangle(DataCount, startY + height * i,
-					DataItemImage.Width - ScrollBar.Width - DataCount, DataItemImage.Height);
+				var textArea = new Rectangle(50, startY + height * i,
+					DataItemImage.Width - ScrollBar.Width - 50, DataItemImage.Height);
 				DataItemTextImages[i].DrawingArea = textArea;
 			}
 
@@ -262,15 +262,15 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 				}
 				else
 				{
-					DataItemTextImages[i].DrawingString = string.Format($"{dataIndex + 1,4}");
+					DataItemTextImages[i].DrawingString = $"{dataIndex + 1,4}";
 				}
 
-				DataItemTextImages[i].SetMiddle(DataCount);
+				DataItemTextImages[i].SetMiddle(50);
 			}
 
 			if (PageSelectedIndex > 0)
 			{
-				BeforeText.DrawingString = string.Format($"{(PageSelectedIndex - 1) * DataCount + 1}～{PageSelectedIndex * DataCount}");
+				BeforeText.DrawingString = $"{(PageSelectedIndex - 1) * DataCount + 1}～{PageSelectedIndex * DataCount}";
 				BeforeText.SetMiddle(BeforeGrayLeftArrow.X + BeforeGrayLeftArrow.Width + 5);
 			}
 			else
@@ -280,7 +280,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 
 			if (PageSelectedIndex < MaxPageCount - 1)
 			{
-				NextText.DrawingString = string.Format($"{(PageSelectedIndex + 1) * DataCount + 1}～{(PageSelectedIndex + 2) * DataCount}");
+				NextText.DrawingString = $"{(PageSelectedIndex + 1) * DataCount + 1}～{(PageSelectedIndex + 2) * DataCount}";
 				NextText.SetMiddle(NextGrayRightArrow.X - NextText.Width - 5);
 			}
 			else
@@ -936,7 +936,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 		/// </summary>
 		private void DeleteSelectFiles()
 		{
-			var removeList = new List<ReplayDataFile>();
+			var remainingFiles = new List<ReplayDataFile>();
 			foreach (var file in DataFiles)
 			{
 				if (file.IsSelected)
@@ -946,17 +946,17 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 					{
 						MessageBox.Show("リプレイデータの削除に失敗しました\n" + errorMes, Application.ProductName,
 							MessageBoxButtons.OK, MessageBoxIcon.Error);
-						removeList.Add(file);
+						remainingFiles.Add(file);
 					}
 				}
 				else
 				{
-					removeList.Add(file);
+					remainingFiles.Add(file);
 				}
 			}
 
 			DataFiles.Clear();
-			DataFiles.AddRange(removeList);
+			DataFiles.AddRange(remainingFiles);
 			ResetDataText();
 		}
 
@@ -996,7 +996,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
 				}
 				else
 				{
-					DataItemTextImages[i].DrawingString = string.Format($"{dataIndex + 1,4}");
+					DataItemTextImages[i].DrawingString = $"{dataIndex + 1,4}";
 				}
 			}
 

@@ -139,7 +139,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 			{
 				SettingSelectRect.Location = new Point(0, SettingItemTexts[SettingSelectedIndex].DrawingArea.Y);
 				SelectIconImage.DrawingArea = SettingItemTexts[SettingSelectedIndex].DrawingArea;
-				SelectIconImage.SetMiddle(PageItemCount * 3);
+				SelectIconImage.SetMiddle(15);
 				LeftArrow.Location = GrayLeftArrows[SettingSelectedIndex].Location;
 				RightArrow.Location = GrayRightArrows[SettingSelectedIndex].Location;
 				int index = PageItemCount * PageIndex + SettingSelectedIndex;
@@ -480,7 +480,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 			else if (IsLeftPage)
 			{
 				MissionMenuScene msc = new MissionMenuScene();
-				if (msc.DataEanabled)
+				if (msc.DataEnabled)
 				{
 					NextScene = msc;
 				}
@@ -497,7 +497,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 			{
 				if (SelectedIndex == 3)
 				{
-					NextScene = new GameMenuScene(4);
+					NextScene = new GameMenuScene(GameMenuScene.TrainingModeIndex);
 				}
 				else
 				{
