@@ -232,7 +232,7 @@ namespace Kowaris_ex.Secenes.MenuScenes
                 {
                     RankingData TmpData = Ranking[TmpNum];
                     DataItemTextImages[i].DrawingString = $"{TmpNum + 1,4} {TmpData.Name}";
-                    DataItemTextImages[i].SetMiddle(DataCount);
+                    DataItemTextImages[i].SetMiddle(50);
 
                     DxString TmpValueImage = DataItemValueImages[i];
                     switch (ModeSelectedIndex)
@@ -259,7 +259,7 @@ namespace Kowaris_ex.Secenes.MenuScenes
                 else
                 {
                     DataItemTextImages[i].DrawingString = $"{TmpNum + 1,4}";
-                    DataItemTextImages[i].SetMiddle(DataCount);
+                    DataItemTextImages[i].SetMiddle(50);
 
                     DxString TmpValueImage = DataItemValueImages[i];
                     TmpValueImage.DrawingString = "";
@@ -736,7 +736,7 @@ namespace Kowaris_ex.Secenes.MenuScenes
                     break;
                 case 3:
                     Mode = GameMode.LineMarathon;
-                    Option = DataCount;
+                    Option = 50;
                     break;
                 case 4:
                     Mode = GameMode.LineMarathon;
