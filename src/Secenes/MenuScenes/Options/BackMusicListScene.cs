@@ -313,8 +313,8 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 
 				//座標所まで確定する
 				rect = new Rectangle(
-					DataCount, dataTop + itemHeight * i,
-					DataItemImage.Width - ScrollBar.Width - DataCount, DataItemImage.Height
+					50, dataTop + itemHeight * i,
+					DataItemImage.Width - ScrollBar.Width - 50, DataItemImage.Height
 				);
 				DataItemTextImages[i].DrawingArea = rect;
 			}
@@ -413,7 +413,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 					DataItemTextImages[i].DrawingString = $"{num + 1, 4}";
 
 				//テキストも配置移動
-				DataItemTextImages[i].SetMiddle(DataCount);
+				DataItemTextImages[i].SetMiddle(50);
 			}
 
 			//左矢印
