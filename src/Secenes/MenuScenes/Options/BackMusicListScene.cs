@@ -576,13 +576,13 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 			int pageTopIndex = (PageSelectedIndex) * DataCount;//表示中ページの最上部位置
 			for (int i = 0; i < DataCount; i++)
 			{
-				DxImage pos = DataItemImages[i];
+				DxImage itemImage = DataItemImages[i];
 				//ドカンと最上部より前～ドカン最下部より前にある場合のみ描画
-				if (0 < pos.Location.Y)
+				if (0 < itemImage.Location.Y)
 				{
-					if (pos.Location.Y < Program.WindowSize.Height)
+					if (itemImage.Location.Y < Program.WindowSize.Height)
 					{
-						pos.Draw();
+						itemImage.Draw();
 						int dataNum = pageTopIndex + i;
 						if (IsSelectMode && dataNum < BackMusics.MusicCount &&
 							BackMusics.BackMusics[dataNum].IsSelected)
