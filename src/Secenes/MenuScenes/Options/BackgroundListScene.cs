@@ -206,7 +206,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             Game.UpdateData();
 
             // 画像が入る外枠の大きさを算出
-            Size location = new Size(ThumbnailSize.Width + 20, ThumbnailSize.Height + 20);
+            Size frameSize = new Size(ThumbnailSize.Width + 20, ThumbnailSize.Height + 20);
             
             // 最も外側の間隔を求める
             int OutSpace = 30;
@@ -235,7 +235,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                 SelectedRects[i] = new DxRectangle()
                 {
                     Location = RectLocation,
-                    Size = location,
+                    Size = frameSize,
                     RectangleColor = DxColor.Green,
                     Alpha = 102
                 };
@@ -260,7 +260,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             GrayRightArrow.Location = RightArrow.Location;
 
             // 項目選択の背景色を設定
-            SelectedRect.Size = location;
+            SelectedRect.Size = frameSize;
             SelectedRect.RectangleColor = DxColor.SelectedColor;
             SelectedRect.MinAlpha = 127;
             SelectedRect.Alpha = SelectedRect.MaxAlpha;
