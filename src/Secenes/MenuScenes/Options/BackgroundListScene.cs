@@ -221,7 +221,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             for(int i = 0; i < ThumbnailLocations.Length; i++)
             {
                 //                  メニュー末端の間隔(α) + 縮小画像の横幅(β) * (何列目か)                 + 横の余っている部分(γ) * (何列目+1か)
-                ThumbnailLocations[i].X = (int)OutSpace                 + ThumbnailSize.Width * (i % 3) + ImgRemainWidth * (1 + (i % 3));
+                ThumbnailLocations[i].X = OutSpace                      + ThumbnailSize.Width * (i % 3) + ImgRemainWidth * (1 + (i % 3));
                 //                  メニュー末端の間隔(α) + メニュー項目の末端の高さ(δ) + 縮小画像の高さ(β) * (何列目か)                  + 横の余っている部分(γ) * (何列目+1か)
                 ThumbnailLocations[i].Y = MenuTitleImage.Height + ThumbnailSize.Height  * (i / 3)         + ImgRemainHeight * (1 + (i / 3));
 
