@@ -159,9 +159,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                     IsJamming = true,
                 };
 
-                var decreaceHp = drawHp * (i % CrackCount) + 1;
-                block.DecreaseHP(decreaceHp);
-                jammingBlock.DecreaseHP(decreaceHp);
+                var decreaseHp = drawHp * (i % CrackCount) + 1;
+                block.DecreaseHP(decreaseHp);
+                jammingBlock.DecreaseHP(decreaseHp);
 
                 PreviewBlocks[i] = block;
                 PreviewJammingBlocks[i] = jammingBlock;
