@@ -138,7 +138,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 
             //確認用のプレビューブロック
             var maxhp = BlockData.BlockMaxHP;
-            _ = BlockData.BlockMaxHP = maxhp;
+            BlockData.BlockMaxHP = maxhp;
             PreviewBlocks = new BlockData[CrackCount];
             PreviewJammingBlocks = new BlockData[CrackCount];
             var baseLocation = new Point(380, 70);
