@@ -652,11 +652,11 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             }
             else if (KeyManager.MenuPageLeft.IsKeepPressFast && !KeyManager.MenuPageRight.IsPress)
             {
-                ChangeSetting(-CrackCount);
+                ChangeSetting(-10);
             }
             else if (KeyManager.MenuPageRight.IsKeepPressFast && !KeyManager.MenuPageLeft.IsPress)
             {
-                ChangeSetting(CrackCount);
+                ChangeSetting(10);
             }
             else if (KeyManager.Cancel.IsNewPress)
             {
