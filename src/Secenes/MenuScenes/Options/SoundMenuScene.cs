@@ -107,9 +107,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 			// メニューアイテムの初期位置情報
 			for (int i = 0; i < MenuItemTexts.Length; i++)
 			{
-				int dy = 0;
-				int dx = menuTitleHeight + menuItemHeight * i;
-				Rectangle itemRect = new Rectangle(dy, dx, Program.WindowSize.Width, MenuItemImage.Height);
+				int dx = 0;
+				int dy = menuTitleHeight + menuItemHeight * i;
+				Rectangle itemRect = new Rectangle(dx, dy, Program.WindowSize.Width, MenuItemImage.Height);
 				DxString item = new DxString(MenuItemTexts[i], DxStringSize.Default)
 				{
 					DrawingArea = itemRect
