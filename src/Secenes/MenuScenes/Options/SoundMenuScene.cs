@@ -161,9 +161,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 						SettingTexts.Add(valueText);
 						break;
 					default:
-						DxImage paramItemImage = MenuItemImage.Clone();
-						paramItemImage.Location = itemRect.Location;
-						MenuItemImages[i] = paramItemImage;
+						DxImage itemImage = MenuItemImage.Clone();
+						itemImage.Location = itemRect.Location;
+						MenuItemImages[i] = itemImage;
 						break;
 				}
 
