@@ -60,7 +60,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
         private readonly string[] MenuItemTexts = new string[] { "背景イメージ選択", "背景イメージマイリスト", "背景イメージ切り替え間隔", "ブロックプール背景濃さ", "ゴーストブロック表示濃さ", "落下アシスト表示濃さ", "フレームレート表示", "プレビュー", "戻る" };
 
         //Param
-        private readonly Prameters.ParamInt SwichingBackImage = new Prameters.ParamInt("背景イメージ切り替え間隔", 60, 0, 300, 10, "{0}秒");
+        private readonly Prameters.ParamInt SwitchingBackImage = new Prameters.ParamInt("背景イメージ切り替え間隔", 60, 0, 300, 10, "{0}秒");
 
         private readonly Prameters.ParamInt BackShadingRate = new Prameters.ParamInt("ブロックプール背景濃さ", 50, 0, 100, 10, "{0}%");
 
@@ -126,7 +126,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             BackImage.SelectedImage = settings.SelectedBackgroundImage;
 
             //設定に保存している数値を取得
-            SwichingBackImage.ValueInt = settings.SwitchingBackgroundImage;
+            SwitchingBackImage.ValueInt = settings.SwitchingBackgroundImage;
             GhostShadingRate.ValueInt = settings.GhostBlockShadingRate;
             AssistShadingRate.ValueInt = settings.AssistShadingRate;
             Game.IsSettingMode = true;
@@ -177,7 +177,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                             settingText.DrawingString = DefaultBackImage.ValueToString;
                             break;
                         case 2:
-                            settingText.DrawingString = SwichingBackImage.IsMinValue ? "切り替えない" : SwichingBackImage.ValueToString;
+                            settingText.DrawingString = SwitchingBackImage.IsMinValue ? "切り替えない" : SwitchingBackImage.ValueToString;
                             break;
                         case 3:
                             settingText.DrawingString = BackShadingRate.ValueToString;
@@ -248,7 +248,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                     param = DefaultBackImage;
                     break;
                 case 2:
-                    param = SwichingBackImage;
+                    param = SwitchingBackImage;
                     break;
                 case 3:
                     param = BackShadingRate;
@@ -356,9 +356,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                         SubSelectSound.Play();
                         break;
                     case 2:
-                        if (SwichingBackImage.IsMinValue) { return; }
-                        SwichingBackImage.Decrement();
-                        SettingTexts[1].DrawingString = SwichingBackImage.IsMinValue ? "切り替えない" : SwichingBackImage.ValueToString;
+                        if (SwitchingBackImage.IsMinValue) { return; }
+                        SwitchingBackImage.Decrement();
+                        SettingTexts[1].DrawingString = SwitchingBackImage.IsMinValue ? "切り替えない" : SwitchingBackImage.ValueToString;
                         SettingTexts[1].SetMiddleCenter();
                         SubSelectSound.Play();
                         break;
@@ -408,9 +408,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                         SubSelectSound.Play();
                         break;
                     case 2:
-                        if (SwichingBackImage.IsMaxValue) { return; }
-                        SwichingBackImage.Increment();
-                        SettingTexts[1].DrawingString = SwichingBackImage.ValueToString;
+                        if (SwitchingBackImage.IsMaxValue) { return; }
+                        SwitchingBackImage.Increment();
+                        SettingTexts[1].DrawingString = SwitchingBackImage.ValueToString;
                         SettingTexts[1].SetMiddleCenter();
                         SubSelectSound.Play();
                         break;
@@ -468,7 +468,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             AppSettings settings = AppSettings.Default;
             settings.DefaultBackgroundImage = DefaultBackImage.ValueToString;
             settings.SelectedBackgroundImage = BackImage.SelectedImage;
-            settings.SwitchingBackgroundImage = SwichingBackImage.ValueInt;
+            settings.SwitchingBackgroundImage = SwitchingBackImage.ValueInt;
             settings.BlockPoolBackShadingRate = BackShadingRate.ValueInt;
             settings.GhostBlockShadingRate = GhostShadingRate.ValueInt;
             settings.AssistShadingRate = AssistShadingRate.ValueInt;
