@@ -206,7 +206,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             Game.UpdateData();
 
             // 画像が入る外枠の大きさを算出
-            Size location = new Size(ThumbnailSize.Width + 20, ThumbnailSize.Height + 20);
+            Size frameSize = new Size(ThumbnailSize.Width + 20, ThumbnailSize.Height + 20);
             
             // 最も外側の間隔を求める
             int OutSpace = 30;
@@ -221,7 +221,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             for(int i = 0; i < ThumbnailLocations.Length; i++)
             {
                 //                  メニュー末端の間隔(α) + 縮小画像の横幅(β) * (何列目か)                 + 横の余っている部分(γ) * (何列目+1か)
-                ThumbnailLocations[i].X = (int)OutSpace                 + ThumbnailSize.Width * (i % 3) + ImgRemainWidth * (1 + (i % 3));
+                ThumbnailLocations[i].X = OutSpace                      + ThumbnailSize.Width * (i % 3) + ImgRemainWidth * (1 + (i % 3));
                 //                  メニュー末端の間隔(α) + メニュー項目の末端の高さ(δ) + 縮小画像の高さ(β) * (何列目か)                  + 横の余っている部分(γ) * (何列目+1か)
                 ThumbnailLocations[i].Y = MenuTitleImage.Height + ThumbnailSize.Height  * (i / 3)         + ImgRemainHeight * (1 + (i / 3));
 
@@ -235,7 +235,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                 SelectedRects[i] = new DxRectangle()
                 {
                     Location = RectLocation,
-                    Size = location,
+                    Size = frameSize,
                     RectangleColor = DxColor.Green,
                     Alpha = 102
                 };
@@ -260,7 +260,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             GrayRightArrow.Location = RightArrow.Location;
 
             // 項目選択の背景色を設定
-            SelectedRect.Size = location;
+            SelectedRect.Size = frameSize;
             SelectedRect.RectangleColor = DxColor.SelectedColor;
             SelectedRect.MinAlpha = 127;
             SelectedRect.Alpha = SelectedRect.MaxAlpha;

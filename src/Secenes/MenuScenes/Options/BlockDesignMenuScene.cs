@@ -138,7 +138,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 
             //確認用のプレビューブロック
             var maxhp = BlockData.BlockMaxHP;
-            _ = BlockData.BlockMaxHP = maxhp;
+            BlockData.BlockMaxHP = maxhp;
             PreviewBlocks = new BlockData[CrackCount];
             PreviewJammingBlocks = new BlockData[CrackCount];
             var baseLocation = new Point(380, 70);
@@ -159,9 +159,9 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
                     IsJamming = true,
                 };
 
-                var decreaceHp = drawHp * (i % CrackCount) + 1;
-                block.DecreaseHP(decreaceHp);
-                jammingBlock.DecreaseHP(decreaceHp);
+                var decreaseHp = drawHp * (i % CrackCount) + 1;
+                block.DecreaseHP(decreaseHp);
+                jammingBlock.DecreaseHP(decreaseHp);
 
                 PreviewBlocks[i] = block;
                 PreviewJammingBlocks[i] = jammingBlock;
@@ -652,11 +652,11 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
             }
             else if (KeyManager.MenuPageLeft.IsKeepPressFast && !KeyManager.MenuPageRight.IsPress)
             {
-                ChangeSetting(-CrackCount);
+                ChangeSetting(-10);
             }
             else if (KeyManager.MenuPageRight.IsKeepPressFast && !KeyManager.MenuPageLeft.IsPress)
             {
-                ChangeSetting(CrackCount);
+                ChangeSetting(10);
             }
             else if (KeyManager.Cancel.IsNewPress)
             {
