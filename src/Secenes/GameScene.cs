@@ -713,11 +713,11 @@ namespace Kowaris_ex.Secenes
             // スコアの表示の描画
             if (ViewScoreValue < NowGameData.Score)
             {
-                long kettoubi = (NowGameData.Score - ViewScoreValue) / 10;
-                if (kettoubi == 0)
-                    kettoubi = 1;
+                long scoreIncrement = (NowGameData.Score - ViewScoreValue) / 10;
+                if (scoreIncrement == 0)
+                    scoreIncrement = 1;
 
-                ViewScoreValue += kettoubi;
+                ViewScoreValue += scoreIncrement;
                 ScoreValueText.DrawingString = ViewScoreValue.ToString();
                 ScoreValueText.SetCenter(ScoreValueText.Y);
             }

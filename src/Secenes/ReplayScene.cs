@@ -538,14 +538,14 @@ namespace Kowaris_ex.Secenes
             // 点数を徐々に表示
             if (ViewScoreValue < NowGameData.Score)
             {
-                long viewScoreValue = (NowGameData.Score - ViewScoreValue) / 10;
+                long scoreIncrement = (NowGameData.Score - ViewScoreValue) / 10;
 
-                if (viewScoreValue == 0)
+                if (scoreIncrement == 0)
                 {
-                    viewScoreValue = 1;
+                    scoreIncrement = 1;
                 }
 
-                ViewScoreValue += viewScoreValue;
+                ViewScoreValue += scoreIncrement;
 
                 ScoreValueText.DrawingString = ViewScoreValue.ToString();
                 ScoreValueText.SetCenter(ScoreValueText.Y);
