@@ -319,7 +319,7 @@ namespace Kowaris_ex.Secenes
             {
                 case GameMode.ScoreAttack:
                     TimeLimit = (int)option;
-                    TimeLimitSpan = new TimeSpan(TimeLimit * 600_000_000L);
+                    TimeLimitSpan = new TimeSpan(TimeLimit * TimeSpan.TicksPerMinute);
                     GameModePanel.RectangleColor = DxColor.DefaultGreenBlock;
                     GameModeText.DrawingString =
                         $"Score\nAttack\n{TimeLimit} minute"
@@ -340,7 +340,7 @@ namespace Kowaris_ex.Secenes
                     break;
                 case GameMode.Endless:
                     SubMode = (GameMode)option;
-                    TimeLimitSpan = new TimeSpan(600_000_000);
+                    TimeLimitSpan = new TimeSpan(TimeSpan.TicksPerMinute);
                     EndlessTimeLimit = TimeLimitSpan.TotalMilliseconds;
                     EndlessMinoLimit = DefaultEndlessMinoLimit;
                     GameModeText.DrawingString = "Endless\n"
