@@ -300,7 +300,7 @@ namespace Kowaris_ex.Secenes
 			RightGoTextImage.DrawingArea = textRightImageRect;
 			RightGoTextImage.SetMiddleCenter();
 
-			BlockData.BlockMaxHP = 2000;
+			BlockData.BlockMaxHP = BlockData.DefaultBlockMaxHP;
 			BlockData.CanDecrease = true;
 			BlockData.CrushEnabled = true;
 			PausingRect.Location = default;

@@ -391,7 +391,7 @@ namespace Kowaris_ex.Secenes
             if (!(Mode == GameMode.Training ||
                   Mode == GameMode.Mission && Game.MissionData.BaseData.Training != null))
             {
-                BlockData.BlockMaxHP = 2000;
+                BlockData.BlockMaxHP = BlockData.DefaultBlockMaxHP;
                 BlockData.CanDecrease = true;
                 BlockData.CrushEnabled = true;
             }

@@ -393,7 +393,7 @@ namespace Kowaris_ex.Secenes
             RightGoTextImage.SetMiddleCenter();
 
             // ブロックの設定
-            BlockData.BlockMaxHP = 2000;
+            BlockData.BlockMaxHP = BlockData.DefaultBlockMaxHP;
             BlockData.CanDecrease = true;
             BlockData.CrushEnabled = true;
 

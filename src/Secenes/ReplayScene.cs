@@ -193,7 +193,7 @@ namespace Kowaris_ex.Secenes
 
             if (details.Mode != GameMode.Training)
             {
-                BlockData.BlockMaxHP = 2000;
+                BlockData.BlockMaxHP = BlockData.DefaultBlockMaxHP;
                 BlockData.CanDecrease = true;
                 BlockData.CrushEnabled = true;
             }
