@@ -1037,7 +1037,7 @@ namespace Kowaris_ex.Secenes
                         }//ライン消去があったら、EndlessMinoLimitが増える。
 
                         // ミノの有無でゲージが変化
-                        gaugeLevel = (float)(1 - EndlessMinoLimit / (float)DefaultEndlessMinoLimit);
+                        gaugeLevel = 1 - EndlessMinoLimit / (float)DefaultEndlessMinoLimit;
                         IsFinished = EndlessMinoLimit == -1;
                     }
                     break;
