@@ -121,7 +121,7 @@ namespace Kowaris_ex.Secenes
 			PauseKeyInfoBack.Alpha = 127;
 
 			// 初期情報の取得
-			var SETTING = Settings.Default;
+			var settings = Settings.Default;
 
 			MatchRuleSetting = matchRuleSetting;
 			IsWatchingMode = matchRuleSetting.WatchingMode.ValueBool;
@@ -143,7 +143,7 @@ namespace Kowaris_ex.Secenes
 					LeftPlayerNameRect.Location, LeftPlayerNameRect.Size);
 				LeftPlayerName.DrawingString = IsWatchingMode ?
 					$"CPU Lv.{matchRuleSetting.CpuLevel.ValueInt}" :
-					SETTING.PlayerName;
+					settings.PlayerName;
 				LeftPlayerName.SetMiddleCenter();
 			}
 
@@ -282,9 +282,9 @@ namespace Kowaris_ex.Secenes
 				}
 			}
 
-			if (!string.IsNullOrEmpty(SETTING.DefaultBackgroundImage))
-				BackImage.SetDefaultImage(SETTING.DefaultBackgroundImage);
-			BackImage.SwitchingSeconds = SETTING.SwitchingBackgroundImage;
+			if (!string.IsNullOrEmpty(settings.DefaultBackgroundImage))
+				BackImage.SetDefaultImage(settings.DefaultBackgroundImage);
+			BackImage.SwitchingSeconds = settings.SwitchingBackgroundImage;
 			BackMusic.SetBgmSetting();
 
 			var textImageArea = new Size(

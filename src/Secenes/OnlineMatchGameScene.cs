@@ -172,7 +172,7 @@ namespace Kowaris_ex.Secenes
             IsRoomMatch = (ownData != null);
             IsTeamMatch = IsRoomMatch && ownData.IsTeamMatch;
 
-            var S = Settings.Default;
+            var settings = Settings.Default;
             Rule = (IsRoomMatch) ? ownData.Rule : MatchRule.Battle;
             Line = (IsRoomMatch) ? ownData.Line : 50;
             Mode = (IsRoomMatch) ? ownData.Mode : MatchMode.Standard;
@@ -192,7 +192,7 @@ namespace Kowaris_ex.Secenes
             LeftPlayerNameRect.RectangleColor = (IsTeamMatch) ? ownData.Team.GetTeamDxColor() : DxColor.Black;
             LeftPlayerNameRect.Alpha = (int)(255 * (IsTeamMatch ? 80 : 50) * .01f);
             LeftPlayerName.DrawingArea = new Rectangle(LeftPlayerNameRect.Location, LeftPlayerNameRect.Size);
-            LeftPlayerName.DrawingString = S.PlayerName;
+            LeftPlayerName.DrawingString = settings.PlayerName;
             LeftPlayerName.SetMiddleCenter();
 
             string ruleText = "";
@@ -219,13 +219,13 @@ namespace Kowaris_ex.Secenes
                     break;
             }
 
-            TrainingSettings setting = new TrainingSettings();
+            TrainingSettings trainingSettings = new TrainingSettings();
 
             switch (Mode)
             {
                 case MatchMode.Casual:
-                    setting.MetalLineCount.ValueInt = 8;
-                    setting.BlockDisconnectParcentage.ValueInt = 50;
+                    trainingSettings.MetalLineCount.ValueInt = 8;
+                    trainingSettings.BlockDisconnectParcentage.ValueInt = 50;
                     ruleText += " Cs";
                     break;
                 default:
@@ -259,7 +259,7 @@ namespace Kowaris_ex.Secenes
                 LeftGame.MinoMng.NextTransparentShowingCount = 3;
             }
             LeftGame.ExSkill.Enabled = ExSkill;
-            LeftGame.SetTrainingSetting(setting);
+            LeftGame.SetTrainingSetting(trainingSettings);
             if (IsRoomMatch)
             {
                 LeftGame.SetHandicapSetting(ownData.Handicap);
@@ -315,7 +315,7 @@ namespace Kowaris_ex.Secenes
                 switch (Mode)
                 {
                     case MatchMode.Casual:
-                        rightGame.SetTrainingSetting(setting);
+                        rightGame.SetTrainingSetting(trainingSettings);
                         break;
                     case MatchMode.Extreme:
                         rightGame.JammingMng.IsExtreme = true;
@@ -371,11 +371,11 @@ namespace Kowaris_ex.Secenes
             Ok.SetMessageText("通信が切断されました");
 
             // 背景画像
-            if (!string.IsNullOrEmpty(S.DefaultBackgroundImage))
+            if (!string.IsNullOrEmpty(settings.DefaultBackgroundImage))
             {
-                BackImage.SetDefaultImage(S.DefaultBackgroundImage);
+                BackImage.SetDefaultImage(settings.DefaultBackgroundImage);
             }
-            BackImage.SwitchingSeconds = S.SwitchingBackgroundImage;
+            BackImage.SwitchingSeconds = settings.SwitchingBackgroundImage;
             // 背景音楽
             BackMusic.SetBgmSetting();
             // スタート文字
