@@ -239,8 +239,8 @@ namespace Kowaris_ex.Secenes
 						break;
 				}
 
-				var gamePafHeight = LeftBlockPoolOrigin.Y - 10;
-				var height = gamePafHeight / 2;
+				var headerHeight = LeftBlockPoolOrigin.Y - 10;
+				var height = headerHeight / 2;
 
 				GameRuleText.DrawingString = ruleMessage;
 
@@ -728,13 +728,13 @@ namespace Kowaris_ex.Secenes
 		{
 			if (MatchRuleSetting.GetRule() == MatchRule.LineRace)
 			{
-				var winTileCounts = MatchRuleSetting.Line.ValueInt;
-				if (winTileCounts <= LeftTotalLineCount)
+				var winLineCount = MatchRuleSetting.Line.ValueInt;
+				if (winLineCount <= LeftTotalLineCount)
 				{
 					IsLeftWin = true;
 					FinishSound.Play();
 				}
-				else if (winTileCounts <= RightTotalLineCount)
+				else if (winLineCount <= RightTotalLineCount)
 				{
 					IsLeftWin = false;
 					FinishSound.Play();
