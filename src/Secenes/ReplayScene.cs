@@ -128,15 +128,15 @@ namespace Kowaris_ex.Secenes
             }
 
             Game.BlockPoolOrigin = BlockPoolOrigin;
-            var blockOrigin = new Rectangle
+            var textImageRect = new Rectangle
             (
                 BlockPoolOrigin,
                 size: new Size(GameManager.BlockPoolSize.Width, GameManager.BlockPoolSize.Height / 2)
             );
 
-            ReadyTextImage.DrawingArea = blockOrigin;
+            ReadyTextImage.DrawingArea = textImageRect;
             ReadyTextImage.SetMiddleCenter();
-            GoTextImage.DrawingArea = blockOrigin;
+            GoTextImage.DrawingArea = textImageRect;
             GoTextImage.SetMiddleCenter();
 
             var frame = Game.GameFrame.LeftFrameRect;
