@@ -1439,7 +1439,7 @@ namespace Kowaris_ex.Secenes
                 case GameMode.Mission:
                     var menuScene = new MissionMenuScene(Game.MissionData.Index);
 
-                    if (menuScene.DataEanabled)
+                    if (menuScene.DataEnabled)
                         NextScene = menuScene;
                     else
                         NextScene = new GameMenuScene(3);

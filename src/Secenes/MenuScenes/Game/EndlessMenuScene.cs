@@ -92,7 +92,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
             else if (IsRightPage)
             {
                 MissionMenuScene MenuScene = new MissionMenuScene();
-                if (MenuScene.DataEanabled)
+                if (MenuScene.DataEnabled)
                 {
                     NextScene = MenuScene;
                 }

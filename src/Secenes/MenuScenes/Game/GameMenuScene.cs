@@ -384,7 +384,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
                     MissionMenuScene tempMenu = new MissionMenuScene();
 
                     //まだ、データが作られてないので、作るのを促す
-                    if (tempMenu.DataEanabled)
+                    if (tempMenu.DataEnabled)
                     {
                         NextScene = tempMenu;
                     }

@@ -236,7 +236,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
         /// <summary>
         /// ミッションのマスターデータが有効か
         /// </summary>
-        public bool DataEanabled => MasterData != null;
+        public bool DataEnabled => MasterData != null;
 
         /// <summary>
         /// ミッションのマスターデータ

@@ -480,7 +480,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Game
 			else if (IsLeftPage)
 			{
 				MissionMenuScene msc = new MissionMenuScene();
-				if (msc.DataEanabled)
+				if (msc.DataEnabled)
 				{
 					NextScene = msc;
 				}
