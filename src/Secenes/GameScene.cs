@@ -253,11 +253,11 @@ namespace Kowaris_ex.Secenes
         private readonly DxString NewRecordText = new DxString("New Record", DxStringSize.Default);
 
         /// <summary>ゲームオーバー/クリア時のメニュー項目名を取得/設定が可能なプロパティ</summary>
-        private string[] GameoverMenuItemTexts1 { get; set; }
+        private string[] GameoverMenuItemTexts { get; set; }
             = { "リトライ", "リプレイ保存", "プレイデータ詳細表示", "ゲームをやめる" };
 
         /// <summary>ゲームオーバー/クリア時のメニュー項目名をミッションモードで取得/設定が可能なプロパティ</summary>
-        private string[] GameoverMenuItemTexts2 { get; set; }
+        private string[] MissionGameoverMenuItemTexts { get; set; }
             = { "リトライ", "プレイデータ詳細表示", "ゲームをやめる" };
 
         /// <summary>ゲームオーバー/クリア時のメニュー項目のマネージャー</summary>
@@ -490,9 +490,9 @@ namespace Kowaris_ex.Secenes
                                 new Size(Program.WindowSize.Width, Program.WindowSize.Height - menuMngY - newHighScorePanelHeight));
 
             if (Mode != GameMode.Mission)
-                GameoverMenuItemMng.MenuItemTexts = GameoverMenuItemTexts1;
+                GameoverMenuItemMng.MenuItemTexts = GameoverMenuItemTexts;
             else
-                GameoverMenuItemMng.MenuItemTexts = GameoverMenuItemTexts2;
+                GameoverMenuItemMng.MenuItemTexts = MissionGameoverMenuItemTexts;
 
             GameoverMenuItemMng.Init();
         }
