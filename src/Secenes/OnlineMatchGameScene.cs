@@ -267,7 +267,7 @@ namespace Kowaris_ex.Secenes
 
             IsSingleMember = initData.Length == 1;
             var rightPoolOrigin = (IsSingleMember) ? SingleRightBlockPoolOrigin : RightBlockPoolOrigin;
-            var playerNameFontSize = (DxStringSize)(IsSingleMember ? 23 : 40);
+            var playerNameFontSize = IsSingleMember ? DxStringSize.Default : DxStringSize.VeryLarge;
             RightPlayerNameRects = new DxRectangle[initData.Length];
             RightPlayerNames = new DxString[initData.Length];
             RightSpaceHandle = IsSingleMember ? new[] { DX.DX_SCREEN_BACK } : new int[initData.Length];
