@@ -121,7 +121,7 @@ namespace Kowaris_ex.Secenes
 			PauseKeyInfoBack.Alpha = 127;
 
 			// 初期情報の取得
-			var SETTING = Settings.Default;
+			var settings = Settings.Default;
 
 			MatchRuleSetting = matchRuleSetting;
 			IsWatchingMode = matchRuleSetting.WatchingMode.ValueBool;
@@ -143,7 +143,7 @@ namespace Kowaris_ex.Secenes
 					LeftPlayerNameRect.Location, LeftPlayerNameRect.Size);
 				LeftPlayerName.DrawingString = IsWatchingMode ?
 					$"CPU Lv.{matchRuleSetting.CpuLevel.ValueInt}" :
-					SETTING.PlayerName;
+					settings.PlayerName;
 				LeftPlayerName.SetMiddleCenter();
 			}
 
@@ -239,8 +239,8 @@ namespace Kowaris_ex.Secenes
 						break;
 				}
 
-				var gamePafHeight = LeftBlockPoolOrigin.Y - 10;
-				var height = gamePafHeight / 2;
+				var headerHeight = LeftBlockPoolOrigin.Y - 10;
+				var height = headerHeight / 2;
 
 				GameRuleText.DrawingString = ruleMessage;
 
@@ -282,9 +282,9 @@ namespace Kowaris_ex.Secenes
 				}
 			}
 
-			if (!string.IsNullOrEmpty(SETTING.DefaultBackgroundImage))
-				BackImage.SetDefaultImage(SETTING.DefaultBackgroundImage);
-			BackImage.SwitchingSeconds = SETTING.SwitchingBackgroundImage;
+			if (!string.IsNullOrEmpty(settings.DefaultBackgroundImage))
+				BackImage.SetDefaultImage(settings.DefaultBackgroundImage);
+			BackImage.SwitchingSeconds = settings.SwitchingBackgroundImage;
 			BackMusic.SetBgmSetting();
 
 			var textImageArea = new Size(
@@ -300,7 +300,7 @@ namespace Kowaris_ex.Secenes
 			RightGoTextImage.DrawingArea = textRightImageRect;
 			RightGoTextImage.SetMiddleCenter();
 
-			BlockData.BlockMaxHP = 2000;
+			BlockData.BlockMaxHP = BlockData.DefaultBlockMaxHP;
 			BlockData.CanDecrease = true;
 			BlockData.CrushEnabled = true;
 			PausingRect.Location = default;
@@ -728,13 +728,13 @@ namespace Kowaris_ex.Secenes
 		{
 			if (MatchRuleSetting.GetRule() == MatchRule.LineRace)
 			{
-				var winTileCounts = MatchRuleSetting.Line.ValueInt;
-				if (winTileCounts <= LeftTotalLineCount)
+				var winLineCount = MatchRuleSetting.Line.ValueInt;
+				if (winLineCount <= LeftTotalLineCount)
 				{
 					IsLeftWin = true;
 					FinishSound.Play();
 				}
-				else if (winTileCounts <= RightTotalLineCount)
+				else if (winLineCount <= RightTotalLineCount)
 				{
 					IsLeftWin = false;
 					FinishSound.Play();

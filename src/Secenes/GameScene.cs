@@ -253,11 +253,11 @@ namespace Kowaris_ex.Secenes
         private readonly DxString NewRecordText = new DxString("New Record", DxStringSize.Default);
 
         /// <summary>ゲームオーバー/クリア時のメニュー項目名を取得/設定が可能なプロパティ</summary>
-        private string[] GameoverMenuItemTexts1 { get; set; }
+        private string[] GameoverMenuItemTexts { get; set; }
             = { "リトライ", "リプレイ保存", "プレイデータ詳細表示", "ゲームをやめる" };
 
         /// <summary>ゲームオーバー/クリア時のメニュー項目名をミッションモードで取得/設定が可能なプロパティ</summary>
-        private string[] GameoverMenuItemTexts2 { get; set; }
+        private string[] MissionGameoverMenuItemTexts { get; set; }
             = { "リトライ", "プレイデータ詳細表示", "ゲームをやめる" };
 
         /// <summary>ゲームオーバー/クリア時のメニュー項目のマネージャー</summary>
@@ -319,7 +319,7 @@ namespace Kowaris_ex.Secenes
             {
                 case GameMode.ScoreAttack:
                     TimeLimit = (int)option;
-                    TimeLimitSpan = new TimeSpan(TimeLimit * 600_000_000L);
+                    TimeLimitSpan = new TimeSpan(TimeLimit * TimeSpan.TicksPerMinute);
                     GameModePanel.RectangleColor = DxColor.DefaultGreenBlock;
                     GameModeText.DrawingString =
                         $"Score\nAttack\n{TimeLimit} minute"
@@ -340,7 +340,7 @@ namespace Kowaris_ex.Secenes
                     break;
                 case GameMode.Endless:
                     SubMode = (GameMode)option;
-                    TimeLimitSpan = new TimeSpan(600_000_000);
+                    TimeLimitSpan = new TimeSpan(TimeSpan.TicksPerMinute);
                     EndlessTimeLimit = TimeLimitSpan.TotalMilliseconds;
                     EndlessMinoLimit = DefaultEndlessMinoLimit;
                     GameModeText.DrawingString = "Endless\n"
@@ -391,7 +391,7 @@ namespace Kowaris_ex.Secenes
             if (!(Mode == GameMode.Training ||
                   Mode == GameMode.Mission && Game.MissionData.BaseData.Training != null))
             {
-                BlockData.BlockMaxHP = 2000;
+                BlockData.BlockMaxHP = BlockData.DefaultBlockMaxHP;
                 BlockData.CanDecrease = true;
                 BlockData.CrushEnabled = true;
             }
@@ -490,9 +490,9 @@ namespace Kowaris_ex.Secenes
                                 new Size(Program.WindowSize.Width, Program.WindowSize.Height - menuMngY - newHighScorePanelHeight));
 
             if (Mode != GameMode.Mission)
-                GameoverMenuItemMng.MenuItemTexts = GameoverMenuItemTexts1;
+                GameoverMenuItemMng.MenuItemTexts = GameoverMenuItemTexts;
             else
-                GameoverMenuItemMng.MenuItemTexts = GameoverMenuItemTexts2;
+                GameoverMenuItemMng.MenuItemTexts = MissionGameoverMenuItemTexts;
 
             GameoverMenuItemMng.Init();
         }
@@ -713,11 +713,11 @@ namespace Kowaris_ex.Secenes
             // スコアの表示の描画
             if (ViewScoreValue < NowGameData.Score)
             {
-                long kettoubi = (NowGameData.Score - ViewScoreValue) / 10;
-                if (kettoubi == 0)
-                    kettoubi = 1;
+                long scoreIncrement = (NowGameData.Score - ViewScoreValue) / 10;
+                if (scoreIncrement == 0)
+                    scoreIncrement = 1;
 
-                ViewScoreValue += kettoubi;
+                ViewScoreValue += scoreIncrement;
                 ScoreValueText.DrawingString = ViewScoreValue.ToString();
                 ScoreValueText.SetCenter(ScoreValueText.Y);
             }
@@ -1037,7 +1037,7 @@ namespace Kowaris_ex.Secenes
                         }//ライン消去があったら、EndlessMinoLimitが増える。
 
                         // ミノの有無でゲージが変化
-                        gaugeLevel = (float)(1 - EndlessMinoLimit / (float)DefaultEndlessMinoLimit);
+                        gaugeLevel = 1 - EndlessMinoLimit / (float)DefaultEndlessMinoLimit;
                         IsFinished = EndlessMinoLimit == -1;
                     }
                     break;

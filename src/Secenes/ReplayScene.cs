@@ -128,15 +128,15 @@ namespace Kowaris_ex.Secenes
             }
 
             Game.BlockPoolOrigin = BlockPoolOrigin;
-            var blockOrigin = new Rectangle
+            var textImageRect = new Rectangle
             (
                 BlockPoolOrigin,
                 size: new Size(GameManager.BlockPoolSize.Width, GameManager.BlockPoolSize.Height / 2)
             );
 
-            ReadyTextImage.DrawingArea = blockOrigin;
+            ReadyTextImage.DrawingArea = textImageRect;
             ReadyTextImage.SetMiddleCenter();
-            GoTextImage.DrawingArea = blockOrigin;
+            GoTextImage.DrawingArea = textImageRect;
             GoTextImage.SetMiddleCenter();
 
             var frame = Game.GameFrame.LeftFrameRect;
@@ -193,7 +193,7 @@ namespace Kowaris_ex.Secenes
 
             if (details.Mode != GameMode.Training)
             {
-                BlockData.BlockMaxHP = 2000;
+                BlockData.BlockMaxHP = BlockData.DefaultBlockMaxHP;
                 BlockData.CanDecrease = true;
                 BlockData.CrushEnabled = true;
             }
@@ -538,14 +538,14 @@ namespace Kowaris_ex.Secenes
             // 点数を徐々に表示
             if (ViewScoreValue < NowGameData.Score)
             {
-                long viewScoreValue = (NowGameData.Score - ViewScoreValue) / 10;
+                long scoreIncrement = (NowGameData.Score - ViewScoreValue) / 10;
 
-                if (viewScoreValue == 0)
+                if (scoreIncrement == 0)
                 {
-                    viewScoreValue = 1;
+                    scoreIncrement = 1;
                 }
 
-                ViewScoreValue += viewScoreValue;
+                ViewScoreValue += scoreIncrement;
 
                 ScoreValueText.DrawingString = ViewScoreValue.ToString();
                 ScoreValueText.SetCenter(ScoreValueText.Y);
