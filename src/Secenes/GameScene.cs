@@ -1442,7 +1442,7 @@ namespace Kowaris_ex.Secenes
                     if (menuScene.DataEnabled)
                         NextScene = menuScene;
                     else
-                        NextScene = new GameMenuScene(3);
+                        NextScene = new GameMenuScene(GameMenuScene.MissionModeIndex);
 
                     break;
                 case GameMode.Training:

@@ -237,7 +237,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Help.HelpContent
 
                 if (Details.Mode != GameMode.Training)
                 {
-                    BlockData.BlockMaxHP = 2000;
+                    BlockData.BlockMaxHP = BlockData.DefaultBlockMaxHP;
                     BlockData.CanDecrease = true;
                     BlockData.CrushEnabled = true;
                 }
