@@ -771,7 +771,7 @@ namespace Kowaris_ex.Secenes.MenuScenes
 
         public override void CloseScene()
         {
-            NextScene = new MainMenuScene(1);
+            NextScene = new MainMenuScene(MainMenuScene.OnlineRankingIndex);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Collection
                     NextScene = new ReplaySelectScene();
                     break;
                 default:
-                    NextScene = new MainMenuScene(3);
+                    NextScene = new MainMenuScene(MainMenuScene.CollectionIndex);
                     break;
             }
         }

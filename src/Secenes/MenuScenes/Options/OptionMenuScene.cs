@@ -80,7 +80,7 @@ namespace Kowaris_ex.Secenes.MenuScenes.Options
 					NextScene = new DataClearScene();
 					break;
 				default:
-					NextScene = new MainMenuScene(4);
+					NextScene = new MainMenuScene(MainMenuScene.OptionIndex);
 					break;
 			}
 		}
