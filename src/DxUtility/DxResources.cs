@@ -205,7 +205,7 @@ namespace Kowaris_ex.DxUtility
 
         // GAME用のSE(スキル関連)
         public static DxSound ChargeSound { get; private set; } = new DxSound(PublicFolders.SoundEffectFolder, "Charge.mp3", false);
-        public static DxSound ActivisionSound { get; private set; } = new DxSound(PublicFolders.SoundEffectFolder, "Activation.mp3", false);
+        public static DxSound ActivationSound { get; private set; } = new DxSound(PublicFolders.SoundEffectFolder, "Activation.mp3", false);
         public static DxSound FailureSound { get; private set; } = new DxSound(PublicFolders.SoundEffectFolder, "Failure.mp3", false);
         public static DxSound NoticeSound { get; private set; } = new DxSound(PublicFolders.SoundEffectFolder, "Notice.mp3", false);
 

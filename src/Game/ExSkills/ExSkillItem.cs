@@ -75,7 +75,7 @@ namespace Kowaris_ex.Game.ExSkills
         /// <summary>
         /// スキルを使ったときに再生される音声
         /// </summary>
-        private readonly DxSound ActivisionSound = DxResources.ActivisionSound.Clone();
+        private readonly DxSound ActivationSound = DxResources.ActivationSound.Clone();
         private bool IsShowSkillText;
         private int SkillViewFrame;
 
@@ -117,7 +117,7 @@ namespace Kowaris_ex.Game.ExSkills
             // 効果表示表示開始のセット
             IsShowSkillText = true;
             // 発動効果音を再生
-            ActivisionSound.Play();
+            ActivationSound.Play();
         }
         /// <summary>
         /// EffectCountが0になったらIsEffectをfalseにし、停止処理を行う

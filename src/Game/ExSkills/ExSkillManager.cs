@@ -33,7 +33,7 @@ namespace Kowaris_ex.Game.ExSkills
         /// <summary>
         /// EXスキルが発動した瞬間のシグナル
         /// </summary>
-        public ExSkillType ActivisionSkill { get; private set; } = ExSkillType.None;
+        public ExSkillType ActivationSkill { get; private set; } = ExSkillType.None;
 
         /// <summary>
         /// EXスキルの加速スキル
@@ -132,7 +132,7 @@ namespace Kowaris_ex.Game.ExSkills
                 ValueAlpha = 0;
                 IsChargeFrame = false;
                 SkillRandAdj.Init();
-                ActivisionSkill = ExSkillType.None;
+                ActivationSkill = ExSkillType.None;
                 Array.ForEach(Skills, skill => skill.Init());
             }
         }
@@ -166,7 +166,7 @@ namespace Kowaris_ex.Game.ExSkills
                 if (!IsOnlineMatch)
                 {
                     int skillIndex = SkillRandAdj.GetRandValue();
-                    ActivisionSkill = Skills[skillIndex].Type;
+                    ActivationSkill = Skills[skillIndex].Type;
                     Skills[skillIndex].RunEffect();
                 }
             }

@@ -376,7 +376,7 @@ namespace Kowaris_ex.Game.MatchGame
                 JammingHoles = LeftGame.JammingMng.GetStockHolePositions(),
                 JammingColors = LeftGame.JammingMng.GetStockColors(),
                 IsExCharge = LeftGame.ExSkill.IsChargeFrame,
-                SkillType = LeftGame.ExSkill.ActivisionSkill,
+                SkillType = LeftGame.ExSkill.ActivationSkill,
                 Line = LeftGame.TotalLineCount,
                 MinusLine = LeftGame.MinusLineCount,
                 IsGameover = LeftGame.IsGameover
